@@ -1,0 +1,42 @@
+using AutoMate.TaskBuilder.ViewModels;
+using AutoMate.TaskBuilder.ViewModels.AutomateControlPanels;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace AutoMate.TaskBuilder.HelpersUI
+{
+    /// <summary>
+    /// Which set of buttons a message dialog shows; the caller maps the pressed one to
+    /// MessageBoxHelperResult.
+    /// </summary>
+    public enum MessageBoxHelperButton
+    {
+        OK,
+        OKCancel,
+        YesNo,
+        YesNoCancel
+    }
+    public enum MessageBoxHelperImage
+    {
+        i,
+        X,
+        Exclamation,
+        None,
+        Question,
+
+    }
+
+    /// <summary>
+    /// None is a member of its own, so a dialog closed without a choice can be told apart from
+    /// Cancel or No.
+    /// </summary>
+    public enum MessageBoxHelperResult
+    {
+        Cancel,
+        No,
+        None,
+        OK,
+        Yes
+    }
+
+}

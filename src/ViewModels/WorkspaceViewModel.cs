@@ -1,0 +1,71 @@
+using System.Windows;
+using AutoMate.TaskBuilder.Commands;
+using AutoMate.Plugins.UI;
+using AutoMate.Plugins;
+using CoreRESX = AutoMate.Resources.TaskBuilder.AutoMateTaskBuilderCoreStrings;
+using ToolsRESX = AutoMate.Resources.TaskBuilder.AutoMateTaskBuilderTools;
+using InterpreterRESX = AutoMate.Resources.Interpreter.AutoMateInterpreterStringResource;
+using System.Windows.Interop;
+using AutoMate.ActionPlugin;
+using AutoMate.TaskBuilder.Views.Domain.UserControls;
+using Microsoft.Win32;
+using AutoMate.PluginsFactory.UI.Core;
+using AutoMate.TaskBuilder.Views;
+using ActiproSoftware.Windows.Controls.Docking;
+using ActiproSoftware.Windows.Controls.Ribbon;
+using AutoMate.Importing.UI;
+using System.Windows.Forms.Integration;
+using AutoMate.Importing;
+using System.Windows.Controls.Primitives;
+using AutoMate.TaskBuilder.VariablesStuff;
+using System.Windows.Controls;
+using AutoMate.VariableEngine;
+using AutoMate.TaskBuilder.Extensions;
+using AutoMate.TaskBuilder.GeneralWizards.Enumeration;
+using AutoMate.TaskBuilder.ViewModels.Domain;
+using AutoMate.Utilities.MessageBox;
+using AutoMate.Resources.TaskBuilder;
+
+namespace AutoMate.TaskBuilder.ViewModels
+{
+    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback,
+        AutoMate.ExpressionBuilder.IExpressionBuilderProvider
+    {
+        /// <summary>
+        /// Delay in milliseconds, 200 here, used for the output panel; the shown code gives no
+        /// place where it is applied.
+        /// </summary>
+        private const int OUTPUT_PANEL_DELAY = 200;
+
+        /// <summary>
+        /// Starts as null, so nothing that reads it may assume a task is open.
+        /// </summary>
+        private TaskViewModel m_SelectedTask = null;
+        private ActionsDataSource m_Actions = null;
+        private MyActionsDataSource m_MyActions = null;
+        private FindAndReplaceModel m_FindAndReplace;
+        private OptionsViewModel m_Options = null;
+        private bool m_IsBackStageShowing = false;
+        /// <summary>
+        /// Options is the panel chosen by default, and it stays set while the backstage is hidden.
+        /// </summary>
+        private BackStagePanel m_BackStageShowingPanel = BackStagePanel.Options;
+        private bool m_IsFindPanelShowing;
+        private bool m_IsOutputPaneShowing = false;
+        /// <summary>
+        /// Public and mutable, unlike the other fields, and starts as the output-message resource
+        /// text.
+        /// </summary>
+        public string m_ToggleToolWindow = Properties.Resources.ToggleOutputWindow_OutputMessage;
+        private bool m_IsAttachmentsSelected;
+        private bool m_IsFindAndReplaceSelected;
+        private bool m_IsManagedMode;
+        private bool m_IsBusy;
+
+        /// <summary>
+        /// Both commands start unset and are not created by any shown member.
+        /// </summary>
+        private RelayCommand m_FocusTaskCommand;
+        private RelayCommand m_ChangeZoomCommand;
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using AutoMate.Utilities.v11;
+
+namespace AutoMate.TaskBuilder.Views
+{
+    /// <summary>
+    /// Interaction logic for DebuggerToolbarView.xaml
+    /// </summary>
+    public partial class DebuggerToolbarView : PresentationBase
+    {
+        #region Public Properties
+        /// <summary>
+        /// This is a plain CLR property, so unlike the dependency properties in sibling views it
+        /// raises no change notification for bindings.
+        /// </summary>
+        public bool NeedsPreferencesSet { get; set; }
+        #endregion
+
+        #region Constructors
+        public DebuggerToolbarView()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}
