@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using System;
 using AutoMate.TaskBuilder;
-using AutoMate.TaskBuilder.Forms;
 using System.Windows;
-using AutoMate.TaskBuilder.UserControls;
-using AutoMate.TaskBuilder.Dialogs;
 
 namespace AutoMate.TaskBuilder.Controls
 {

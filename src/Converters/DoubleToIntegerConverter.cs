@@ -1,4 +1,3 @@
-using AutoMate.TaskBuilder.ValidationRules;
 using System;
 using System.Globalization;
 using System.Text;

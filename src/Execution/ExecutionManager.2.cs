@@ -14,7 +14,6 @@ using AutoMate.Interpreter.API;
 using AutoMate.Interpreter.EventArguments;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Constructs;
-using AutoMate.TaskBuilder.Dialogs;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.Tasks;
 using AutoMate.Utilities.WinApi.Processes;

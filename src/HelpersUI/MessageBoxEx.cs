@@ -1,5 +1,4 @@
 using AutoMate.TaskBuilder.ViewModels;
-using AutoMate.TaskBuilder.ViewModels.AutomateControlPanels;
 using System.Windows;
 using System.Windows.Controls;
 

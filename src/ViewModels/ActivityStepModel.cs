@@ -12,7 +12,6 @@ using AutoMate.TaskBuilder.Stubs;
 using AutoMate.Constructs.v11;
 using AutoMate.Plugins;
 using AutoMate.TaskBuilder.HelpersUI;
-using AutoMate.TaskBuilder.Interfaces;
 using AutoMate.Tasks;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.Resources.TaskBuilder;

@@ -2,7 +2,6 @@ using System;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Constructs;
-using AutoMate.TaskBuilder.ViewModels.Events;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

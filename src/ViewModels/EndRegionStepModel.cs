@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using AutoMate.TaskBuilder.App_Code.Interpreter;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Constructs;
 

@@ -20,8 +20,6 @@ using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Converters;
 using AutoMate.TaskBuilder.HelpersUI;
-using AutoMate.TaskBuilder.Services;
-using AutoMate.TaskBuilder.Validation;
 using AutoMate.Tasks;
 using AutoMate.Utilities.v11;
 using MessageBox = System.Windows.MessageBox;

@@ -1,6 +1,5 @@
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    using AutoMate.TaskBuilder.ViewModels.Wrappers;
     using System;
     using System.Text;
 

@@ -1,15 +1,10 @@
 namespace AutoMate.TaskBuilder.ViewModels
 {
     using AutoMate.ActionPlugin;
-    using AutoMate.Controller;
-    using AutoMate.DesktopAccess;
     using AutoMate.Plugins;
     using AutoMate.TaskBuilder.Commands;
     using AutoMate.TaskBuilder.HelpersUI;
-    using AutoMate.TaskBuilder.Interfaces;
     using AutoMate.TaskBuilder.Tasks;
-    using AutoMate.TaskBuilder.Utilities;
-    using AutoMate.UIAccess;
     using AutoMate.Utilities.v11;
     using System;
     using System.ComponentModel;

@@ -1,7 +1,5 @@
 using System;
 using AutoMate.ExtendedFunctions.SalesforceHelpers;
-using AutoMate.TaskBuilder.Actions.ViewModels;
-using AutoMate.TaskBuilder.VariablesBuilder.ViewModels;
 using AutoMate.Utilities.v11.Tasks;
 using AM = AutoMate.Tasks;
 using sc = System.Collections;

@@ -22,16 +22,12 @@ using AutoMate.Plugins;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
-using AutoMate.TaskBuilder.Dissection;
-using AutoMate.TaskBuilder.FunctionParser;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
-using AutoMate.TaskBuilder.Wpf;
 using AutoMate.Utilities.v11;
 using AutoMate.Utilities.v11.WPF.TaskBuilder.Converters;
 using AutoMate.VariableEngine;
-using AutoMate.TaskBuilder.UserControls;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

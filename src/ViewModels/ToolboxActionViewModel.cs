@@ -2,7 +2,6 @@ using System;
 using AutoMate.Plugins;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
-using AutoMate.TaskBuilder.ViewModels.UI;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

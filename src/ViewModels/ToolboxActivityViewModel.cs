@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using AutoMate.Plugins;
 using AutoMate.TaskBuilder.Commands;
-using AutoMate.TaskBuilder.ViewModels.UI;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

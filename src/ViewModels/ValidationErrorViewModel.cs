@@ -1,4 +1,3 @@
-using AutoMate.UIAccess;
 using Resources = AutoMate.Resources.TaskBuilder.R;
 
 namespace AutoMate.TaskBuilder.ViewModels

@@ -1,32 +1,20 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using AutoMate.ActionPlugin;
-using AutoMate.Builders.Helpers;
 using AutoMate.Communications.CredentialBroker.Client;
 using AutoMate.Constructs.System;
-using AutoMate.Dissection.Common;
 using AutoMate.ExpressionBuilder;
-using AutoMate.Files.Zip;
 using AutoMate.Importing.Constants;
 using AutoMate.Importing.Spywarn;
 using AutoMate.Interpreter;
 using AutoMate.Licensing;
-using AutoMate.MultipleMonitor;
 using AutoMate.PluginsFactory;
-using AutoMate.Replay;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Execution;
-using AutoMate.TaskBuilder.FileIO;
-using AutoMate.TaskBuilder.Messages;
-using AutoMate.TaskBuilder.Serialization;
-using AutoMate.TaskBuilder.Services;
-using AutoMate.TaskBuilder.Utilities;
-using AutoMate.TaskBuilder.Utilities.v11;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.TaskBuilder.Views;
 using AutoMate.Utilities.v11;
 using AutoMate.VariableEngine.Runtime;
-using AutoMate.WinNative;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -40,7 +28,6 @@ using System.Windows.Threading;
 namespace AutoMate.TaskBuilder.ViewModels
 {
     public partial class WorkspaceViewModel
-        : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
         #region Private/Protected Fields
 

@@ -11,10 +11,6 @@ using AutoMate.Plugins.Dissection;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.HelpersUI;
-using AutoMate.TaskBuilder.View;
-using AutoMate.TaskBuilder.View.FindAndReplace;
-using AutoMate.TaskBuilder.View.InputsOutputs;
-using AutoMate.TaskBuilder.ViewModels.Step.Control;
 using AutoMate.Tasks;
 using AutoMate.Utilities.v11;
 using AutoMate.Utilities.WinApi;
@@ -38,24 +34,8 @@ using TaskInterpreter = AutoMate.Interpreter.TaskInterpreters.v11.TaskInterprete
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
+    public partial class WorkspaceViewModel
     {
-        private TaskViewModel m_SelectedTask;
-        private ActionsDataSource m_Actions;
-        private MyActionsDataSource m_MyActions;
-        private FindAndReplaceModel m_FindAndReplace;
-        private OptionsViewModel m_Options;
-        private bool m_IsBackStageShowing;
-        private BackStagePanel m_BackStageShowingPanel;
-        private bool m_IsFindPanelShowing;
-        private bool m_IsOutputPaneShowing;
-        public string m_ToggleToolWindow;
-        private bool m_IsAttachmentsSelected;
-        private bool m_IsFindAndReplaceSelected;
-        private bool m_IsManagedMode;
-        private bool m_IsBusy;
-        private RelayCommand m_FocusTaskCommand;
-        private RelayCommand m_ChangeZoomCommand;
 
         #region Events
         public delegate void AddToRecentDocumentsDelegate(Uri uri);

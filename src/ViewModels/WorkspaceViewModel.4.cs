@@ -18,28 +18,21 @@ using AutoMate.Plugins.UI;
 using AutoMate.TaskBuilder.Helpers;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.TaskBuilder.Views;
-using AutoMate.TaskBuilder.Widgets;
 using AutoMate.Utilities.v11;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
-using AutoMate.Serialization.V1;
-using AutoMate.TaskBuilder.UI.Plugins;
 using Automate.ExtendedFunctions;
-using Common.Logging;
 using System.Data;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using AutoMate.TaskBuilder.UI.ExpressionTree;
 using AutoMate.VariableEngine;
-using AutoMate.WinApi;
 using AutoMate.ExpressionBuilder.UI;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
+    public partial class WorkspaceViewModel
     {
-        private TaskViewModel m_SelectedTask;
 
         #region Private functions
 

@@ -10,18 +10,14 @@ using AutoMate.Plugins;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.Tasks;
 using AutoMate.TaskBuilder.HelpersUI;
-using AutoMate.TaskBuilder.ViewModels.Model;
 using AutoMate.Utilities.v11;
 using AutoMate.Utilities.v11.Audit;
-using AutoMate.ValidationEngine;
 using AutoMate.VariableEngine.Interfaces;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
+    public partial class WorkspaceViewModel
     {
-        private TaskViewModel m_SelectedTask;
-        private FindAndReplaceModel m_FindAndReplace;
 
         /// <summary>
         /// Window-message hook for the main window. A recorder announces new steps by posting

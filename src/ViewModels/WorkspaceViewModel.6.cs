@@ -19,7 +19,6 @@ using AutoMate.Plugins.Factories;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Helpers;
 using AutoMate.TaskBuilder.HelpersUI;
-using AutoMate.TaskBuilder.Modules;
 using AutoMate.TaskBuilder.Views;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
@@ -31,10 +30,8 @@ using Microsoft.Win32;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, AutoMate.ExpressionBuilder.IExpressionBuilderProvider
+    public partial class WorkspaceViewModel
     {
-        private TaskViewModel m_SelectedTask = null;
-        private OptionsViewModel m_Options = null;
 
         #region Commands
 

@@ -17,11 +17,10 @@ using AutoMate.Tasks;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
+    public partial class WorkspaceViewModel
     {
         #region Task Information
 
-        private TaskViewModel m_SelectedTask;
 
         #endregion
 
@@ -732,11 +731,6 @@ namespace AutoMate.TaskBuilder.ViewModels
             base.Dispose();
         }
 
-        public delegate void SaveStateDelegate(bool resetPanels);
-        public delegate void LoadStateDelegate();
-        public delegate void AddToRecentDocumentsDelegate(Uri uri);
-        public delegate void RemoveFromRecentDocumentsDelegate(Uri uri);
-        public delegate void ShowLostTasksMessageDelegate(List<string> paths);
         public delegate void DataMergeNeededHandler(object sender, DataMergeEventArgs e);
     }
 }

@@ -5,8 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using AM = AutoMate.Interpreter;
 using AMConstructsv11 = AutoMate.Constructs.v11;
-using AMEnterprise = AutoMate.Enterprise;
-using AMHelpers = AutoMate.Helpers;
 using AMInterpreter = AutoMate.Interpreter;
 using AMInterpreterApi = AutoMate.Interpreter.API;
 using AMPlugins = AutoMate.Plugins;
@@ -14,7 +12,6 @@ using AMPluginsUI = AutoMate.Plugins.UI;
 using AMTasks = AutoMate.Tasks;
 using TORREVAN = AutoMate.TaskBuilder;
 using TORREVANConstructs = AutoMate.TaskBuilder.Constructs;
-using TORREVANInterpreter = AutoMate.TaskBuilder.Interpreter;
 using TORREVANViewModels = AutoMate.TaskBuilder.ViewModels;
 using AMUtilities = AutoMate.Utilities;
 using AMUtilitiesv11 = AutoMate.Utilities.v11;
@@ -28,12 +25,9 @@ using AutoMate.ExpressionBuilder;
 namespace AutoMate.TaskBuilder.ViewModels
 {
     public partial class WorkspaceViewModel
-        : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
         #region Private Fields
 
-        private TaskViewModel m_SelectedTask;
-        private FindAndReplaceModel m_FindAndReplace;
 
         #endregion
 
