@@ -18,7 +18,6 @@ using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using AutoMate.VariableEngine;
-using AutoMate.TaskBuilder.Extensions;
 using AutoMate.Utilities.MessageBox;
 using AutoMate.Resources.TaskBuilder;
 
