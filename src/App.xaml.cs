@@ -1,5 +1,4 @@
 using ActiproSoftware.Windows.Themes;
-using AutoMate.Constructs.v11.CredentialBroker;
 using AutoMate.Constructs.v11.Licensing;
 using AutoMate.Importing;
 using AutoMate.Licensing;
@@ -9,6 +8,7 @@ using AutoMate.PluginsFactory.Core;
 using AutoMate.PluginsFactory.UI;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Execution;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.TaskBuilder.Stubs;

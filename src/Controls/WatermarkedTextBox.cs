@@ -1,4 +1,5 @@
 using AutoMate.TaskBuilder.Controls;
+using BelveNex.TaskBuilder.Controls;
 using System.Windows;
 using System.Windows.Media;
 

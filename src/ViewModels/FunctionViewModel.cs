@@ -18,6 +18,7 @@ using AutoMate.PluginsFactory.UI;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Converters;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.Tasks;

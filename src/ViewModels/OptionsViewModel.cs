@@ -10,6 +10,7 @@ using System.Windows.Media;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.HelpersUI;
 
 #endregion

@@ -22,6 +22,7 @@ using AutoMate.Plugins;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;

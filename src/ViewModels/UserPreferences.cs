@@ -14,6 +14,7 @@ using System.Windows.Media;
 using System.Xml;
 using System.Xml.Serialization;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.Utilities.v11;
 
 namespace AutoMate.TaskBuilder.ViewModels

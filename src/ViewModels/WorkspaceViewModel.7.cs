@@ -12,6 +12,7 @@ using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Execution;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.TaskBuilder.Constructs;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.Utilities.v11;
 using AutoMate.Tasks;
 

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
+using AutoMate.TaskBuilder;
 using BelveNex.Constructs.v11;
 using BelveNex.Resources.TaskBuilder;
 using BelveNex.Utilities;

@@ -1,4 +1,4 @@
-using BelveNex.TaskBuilder.ViewModels;
+using AutoMate.TaskBuilder.ViewModels;
 
 namespace BelveNex.TaskBuilder.Constructs
 {

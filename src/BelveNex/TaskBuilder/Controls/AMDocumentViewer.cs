@@ -1,5 +1,6 @@
-using BelveNex.TaskBuilder.Commands;
-using BelveNex.TaskBuilder.HelpersUI;
+using AutoMate.TaskBuilder.Commands;
+using AutoMate.TaskBuilder;
+using AutoMate.TaskBuilder.HelpersUI;
 using System.Windows.Controls;
 
 namespace BelveNex.TaskBuilder.Controls

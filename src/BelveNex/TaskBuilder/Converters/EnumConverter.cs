@@ -1,4 +1,5 @@
 using System;
+using AutoMate.TaskBuilder;
 using BelveNex.TaskBuilder.Controls;
 using System.Collections;
 using System.Collections.Generic;
