@@ -22,6 +22,12 @@ namespace AutoMate.TaskBuilder.HelpersUI
         Exclamation,
         None,
         Question,
+        /// <summary>The information icon (same as i).</summary>
+        Info = i,
+        /// <summary>The information icon (same as i).</summary>
+        info = i,
+        /// <summary>The warning icon (same as Exclamation).</summary>
+        Warning = Exclamation,
 
     }
 

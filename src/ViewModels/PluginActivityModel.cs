@@ -19,5 +19,19 @@ namespace AutoMate.TaskBuilder.ViewModels
 
         public bool IsActive { get; set; }
         public bool IsAvailable { get; set; }
+
+        /// <summary>
+        /// A new step of this activity: a block model for the activities that open a block (If,
+        /// Loop, Select, Case), a single step model for every other one.
+        /// </summary>
+        public StepModelBase ToStepModel()
+        {
+            var type = StepModelBase.GetStepType(this);
+
+            if (type == StepType.If || type == StepType.Loop || type == StepType.Select || type == StepType.Case)
+                return ActivityBlockModel.Create(this, true);
+
+            return ActivityStepModel.Create(this, true);
+        }
     }
 }

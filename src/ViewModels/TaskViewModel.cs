@@ -940,6 +940,14 @@ namespace AutoMate.TaskBuilder.ViewModels
 			return true;
 		}
 
+		/// <summary>
+		/// The task's name as messages show it: the label without its ".aml" extension.
+		/// </summary>
+		internal string VMLabel
+		{
+			get { return GetTaskName(Label); }
+		}
+
 		internal static string GetTaskName(string label)
 		{
 			if (!string.IsNullOrWhiteSpace(label))

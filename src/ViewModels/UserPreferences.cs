@@ -16,6 +16,7 @@ using System.Xml.Serialization;
 using AutoMate.TaskBuilder.Constructs;
 using BelveNex.TaskBuilder.Constructs;
 using AutoMate.Utilities.v11;
+using AutoMate.Constructs.v11.Shared.Settings;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
@@ -166,6 +167,8 @@ namespace AutoMate.TaskBuilder.ViewModels
 		private bool m_OutputIsAutoScroll = true;
 		private bool m_EnableDragRepellancy = true;
 		private bool m_EnableVisualDragging = true;
+		private bool m_DisplaySubTaskPopups = false;
+		private UpdateSpeedSetting m_ExecutionSpeed = new UpdateSpeedSetting();
 		private StartupTask m_StartupOpenTask = StartupTask.New;
 		private StepInsertion m_StepInsertionPoint = StepInsertion.End;
 		private IncludeErrorDescriptions m_VisualViewErrorDescription = IncludeErrorDescriptions.WhenDifferent;
@@ -2720,6 +2723,53 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 		#endregion Document Level Properties
 
+		#region Execution
+
+		/// <summary>
+		/// Gets or sets whether the debugger's simulator shows a popup for each sub-task it runs.
+		/// Off by default.
+		/// </summary>
+		[DataMember]
+		[XmlAttribute]
+		public bool DisplaySubTaskPopups
+		{
+			get
+			{
+				return m_DisplaySubTaskPopups;
+			}
+			set
+			{
+				if (m_DisplaySubTaskPopups != value)
+				{
+					m_DisplaySubTaskPopups = value;
+					RaisePropertyChanged("DisplaySubTaskPopups");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the speed setting the debugger runs steps at (its DelayInSeconds is the
+		/// pause between steps). No options page changes it, so it is not written to the file.
+		/// </summary>
+		[XmlIgnore]
+		public UpdateSpeedSetting ExecutionSpeed
+		{
+			get
+			{
+				return m_ExecutionSpeed;
+			}
+			set
+			{
+				if (!Equals(m_ExecutionSpeed, value))
+				{
+					m_ExecutionSpeed = value;
+					RaisePropertyChanged("ExecutionSpeed");
+				}
+			}
+		}
+
+		#endregion Execution
+
 		#region My Actions
 
 		/// <summary>
@@ -2859,7 +2909,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 					SystemSounds.Hand.Play();
 				}
 			}
-			else if (App.Instance.Preferences.PlaySoundOnError != SoundOnError.None)
+			else if (App.Instance.Preferences.PlaySoundOnError != SoundOnError.Never)
 			{
 				SystemSounds.Hand.Play();
 			}
