@@ -174,7 +174,7 @@ namespace AutoMate.TaskBuilder
         Never,
     }
 
-    public enum ExecutionManagerStatus { Idle, Running, Error, Paused, At_Breakpoint, Finished }
+    public enum ExecutionManagerStatus { Idle, Running, Error, Paused, At_Breakpoint, Finished, Ready, Initializing, Stopped, Done }
 
     public enum BackStagePanel { Open, Print, Send, Options, Help }
 

@@ -14,13 +14,10 @@ using AutoMate.Interpreter.API;
 using AutoMate.Interpreter.EventArguments;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Constructs;
-using AutoMate.TaskBuilder.Dialogs;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.Tasks;
-using AutoMate.Utilities.WinApi.Processes;
 using AutoMate.Utilities.v11;
 using AutoMateVariables = AutoMate.VariableEngine;
-using ActiproSoftware.Windows.Controls.Docking;
 using System.IO;
 using AutoMate.Utilities.WinApi.GlobalHook;
 
@@ -31,7 +28,7 @@ namespace AutoMate.TaskBuilder.Execution
     /// entries, step highlights and variable trees. Tasks are tracked by URI, and the starting task
     /// is keyed by the URI of the file the interpreter loaded.
     /// </summary>
-    internal class ExecutionManager
+    internal partial class ExecutionManager
     {
 		#region Private Properties
 
@@ -58,18 +55,12 @@ namespace AutoMate.TaskBuilder.Execution
 
 		private System.Threading.Timer m_StopTimer;
 
+		/// <summary>
+		/// Status of a run driven through the simulator side; reported while no interpreter is set up.
+		/// </summary>
+		private ExecutionManagerStatus m_SimulatorStatus;
+
 		#endregion
-
-        #region Constructor
-
-        public ExecutionManager()
-        {
-            // Created disarmed. StopExecution and ResetTimeout arm it; DisposeTaskInterpreter and
-            // StopTimerFired disarm it.
-            m_StopTimer = new System.Threading.Timer(StopTimerFired, null, Timeout.Infinite, Timeout.Infinite);
-        }
-
-        #endregion
 
         #region Public Properties
 
@@ -113,6 +104,10 @@ namespace AutoMate.TaskBuilder.Execution
             get
             {
                 ExecutionManagerStatus status = ExecutionManagerStatus.Idle;
+                // With no interpreter, the simulator side's status is reported; its Ready reads
+                // as Idle.
+                if (null == TaskInterpreter && m_SimulatorStatus != ExecutionManagerStatus.Ready)
+                    status = m_SimulatorStatus;
                 if (null != TaskInterpreter)
                 {
                     // Initialized and Starting report as Running. Any unlisted state, and a
@@ -139,6 +134,11 @@ namespace AutoMate.TaskBuilder.Execution
                     }
                 }
                 return status;
+            }
+            private set
+            {
+                // Set by the simulator side only.
+                m_SimulatorStatus = value;
             }
         }
 
@@ -318,6 +318,16 @@ namespace AutoMate.TaskBuilder.Execution
 
         internal void StopExecution()
         {
+            // Without an interpreter the simulator side is stopped. Debugging counts as active
+            // even when Status is not Running, so a debug session can always be stopped here.
+            if (null == TaskInterpreter && (Status == ExecutionManagerStatus.Running || Status == ExecutionManagerStatus.Initializing || Status == ExecutionManagerStatus.Paused || IsDebugging))
+            {
+                m_DispatcherTimer.Stop();
+                m_IsPaused = false;
+                DetachSimulator();
+                Status = ExecutionManagerStatus.Stopped;
+            }
+
             // No interpreter, or a finished run, leaves nothing to stop, so repeated calls do
             // nothing.
             if (null == TaskInterpreter)
@@ -334,10 +344,27 @@ namespace AutoMate.TaskBuilder.Execution
 			m_StopTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
+        /// <summary>
+        /// Without an interpreter the simulator side is paused. Its pause flag is set in every
+        /// case, even if nothing was running, so the next ContinueExecution always acts.
+        /// </summary>
         internal void PauseExecution()
         {
             if (null == TaskInterpreter)
+            {
+                if (Status == ExecutionManagerStatus.Running)
+                {
+                    m_DispatcherTimer.Stop();
+                    Status = ExecutionManagerStatus.Paused;
+                }
+                else if (IsDebugging && m_ExecutionDelayHelper.IsStarted)
+                {
+                    m_ExecutionDelayHelper.Pause();
+                }
+
+                m_IsPaused = true;
                 return;
+            }
             TaskInterpreter.PauseTask();
         }
 

@@ -1,6 +1,4 @@
 using AutoMate.Constructs.v11.Shared.Settings;
-using AutoMate.Plugins;
-using AutoMate.PluginsFactory.Core;
 using AutoMate.TaskBuilder.CustomEventArgs;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.TaskBuilder.Simulators;
@@ -17,7 +15,7 @@ namespace AutoMate.TaskBuilder.Execution
     /// Drives running and step-debugging of the workspace task through an attached simulator, using
     /// a dispatcher timer for full runs and a delay helper while debugging.
     /// </summary>
-    internal class ExecutionManager
+    internal partial class ExecutionManager
     {
         private App m_App;
         private DispatcherTimer m_DispatcherTimer;
@@ -52,9 +50,15 @@ namespace AutoMate.TaskBuilder.Execution
 
 
             Status = ExecutionManagerStatus.Ready;
+            // The simulator side gets its simulator here, so a run started through it has one to
+            // attach to.
+            Simulator = new ExecutionSimulator();
+            // Created disarmed. StopExecution and ResetTimeout arm it; DisposeTaskInterpreter and
+            // StopTimerFired disarm it.
+            m_StopTimer = new System.Threading.Timer(StopTimerFired, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
-            // Runs last so the delay is worked out from preferences before any run starts;
-            // Simulator is still null here, so no speed is pushed to it yet.
+            // Runs last so the delay is worked out from preferences before any run starts; with
+            // preferences loaded, the new simulator gets the speed as well.
             UpdateDelayValues();
         }
 
@@ -64,11 +68,6 @@ namespace AutoMate.TaskBuilder.Execution
             private set;
         }
         internal Dictionary<PluginActivityModel, ExecutionPosition> BreakpointModels
-        {
-            get;
-            private set;
-        }
-        internal ExecutionManagerStatus Status
         {
             get;
             private set;
@@ -193,38 +192,6 @@ namespace AutoMate.TaskBuilder.Execution
             Simulator.AttachToApplication(this);
         }
 
-        internal void StopExecution()
-        {
-            // Debugging counts as active even when Status is not Running, so a debug session can
-            // always be stopped here.
-            if (Status == ExecutionManagerStatus.Running || Status == ExecutionManagerStatus.Initializing || Status == ExecutionManagerStatus.Paused || IsDebugging)
-            {
-                m_DispatcherTimer.Stop();
-                m_IsPaused = false;
-                DetachSimulator();
-                Status = ExecutionManagerStatus.Stopped;
-            }
-
-        }
-        /// <summary>
-        /// The pause flag is set in every case, even if nothing was running, so the next
-        /// ContinueExecution always acts.
-        /// </summary>
-        internal void PauseExecution()
-        {
-            if (Status == ExecutionManagerStatus.Running)
-            {
-                m_DispatcherTimer.Stop();
-                Status = ExecutionManagerStatus.Paused;
-            }
-            else if (IsDebugging && m_ExecutionDelayHelper.IsStarted)
-            {
-                m_ExecutionDelayHelper.Pause();
-            }
-
-
-            m_IsPaused = true;
-        }
         /// <summary>
         /// Does nothing unless a pause came first; a pending debug delay resumes where it was,
         /// otherwise the next step runs at once.
