@@ -10,6 +10,7 @@ using System.Linq.Expressions;
 using System.Threading;
 
 using AutoMate.Interpreter;
+using AutoMate.Constructs.v11;
 using AutoMate.Interpreter.API;
 using AutoMate.Interpreter.EventArguments;
 using AutoMate.Resources.TaskBuilder;
