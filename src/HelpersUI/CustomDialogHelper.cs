@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 using AutoMate.Constructs.v11.Json;
 using AutoMate.ExpressionBuilder;
-using AutoMate.Importing.Dialogs;
 using AutoMate.Plugins.UI.WPF.Dialogs;
 using AutoMate.Plugins.UI.WPF.Dialogs.Json;
 using AutoMate.Plugins.UI.WPF.Dialogs.Json.ViewModels;

@@ -7,7 +7,6 @@ namespace AutoMate.TaskBuilder.ViewModels
     using AutoMate.TaskBuilder.Commands;
     using AutoMate.TaskBuilder.HelpersUI;
     using AutoMate.TaskBuilder.Interfaces;
-    using AutoMate.TaskBuilder.Tasks;
     using AutoMate.TaskBuilder.Utilities;
     using AutoMate.UIAccess;
     using AutoMate.Utilities.v11;

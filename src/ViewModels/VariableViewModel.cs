@@ -2,12 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using AutoMate.Tasks;
-using AutoMate.Tasks.Utilities;
 using AutoMate.TaskBuilder;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.Resources.TaskBuilder;
-using AutoMate.Tasks.Variables;
 using System.Linq;
 
 namespace AutoMate.TaskBuilder.ViewModels

@@ -6,8 +6,6 @@ using AutoMate.Constructs.System;
 using AutoMate.Dissection.Common;
 using AutoMate.ExpressionBuilder;
 using AutoMate.Files.Zip;
-using AutoMate.Importing.Constants;
-using AutoMate.Importing.Spywarn;
 using AutoMate.Interpreter;
 using AutoMate.Licensing;
 using AutoMate.MultipleMonitor;

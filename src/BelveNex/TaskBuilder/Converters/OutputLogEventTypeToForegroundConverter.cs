@@ -1,4 +1,4 @@
-using BelveNex.Tasks;
+using AutoMate.Tasks;
 using System;
 using System.Windows.Data;
 using System.Windows.Media;

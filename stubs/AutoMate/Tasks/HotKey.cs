@@ -1,0 +1,127 @@
+// Stand-in for the task document model of the AutoMate.Tasks library: a key combination such as
+// "Ctrl + Alt + F5" that starts, pauses, steps or stops a task run.
+using System;
+using System.Windows.Forms;
+
+namespace AutoMate.Tasks
+{
+    /// <summary>
+    /// A key with its modifier keys. An empty hot key (from empty text) matches nothing.
+    /// </summary>
+    public class HotKey
+    {
+        #region Properties
+
+        /// <summary>The key without modifiers (Keys.None for an empty hot key).</summary>
+        public Keys Key { get; private set; }
+
+        /// <summary>Whether Ctrl is part of the combination.</summary>
+        public bool Ctrl { get; private set; }
+
+        /// <summary>Whether Alt is part of the combination.</summary>
+        public bool Alt { get; private set; }
+
+        /// <summary>Whether Shift is part of the combination.</summary>
+        public bool Shift { get; private set; }
+
+        /// <summary>Whether the Windows key is part of the combination.</summary>
+        public bool Win { get; private set; }
+
+        /// <summary>True when no key is set.</summary>
+        public bool IsEmpty
+        {
+            get { return Key == Keys.None; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Reads a combination written as parts joined by '+', in any case and with any spaces,
+        /// e.g. "Ctrl + Alt + F5" or "shift+a". Unknown text gives an empty hot key.
+        /// </summary>
+        public static HotKey ParseHotKey(string text)
+        {
+            HotKey hotKey = new HotKey();
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return hotKey;
+            }
+            foreach (string rawPart in text.Split('+'))
+            {
+                string part = rawPart.Trim();
+                if (part.Length == 0)
+                {
+                    continue;
+                }
+                switch (part.ToLowerInvariant())
+                {
+                    case "ctrl":
+                    case "control":
+                        hotKey.Ctrl = true;
+                        break;
+                    case "alt":
+                        hotKey.Alt = true;
+                        break;
+                    case "shift":
+                        hotKey.Shift = true;
+                        break;
+                    case "win":
+                    case "windows":
+                        hotKey.Win = true;
+                        break;
+                    default:
+                        Keys key;
+                        if (part.Length == 1 && char.IsDigit(part[0]))
+                        {
+                            part = "D" + part;
+                        }
+                        if (Enum.TryParse(part, true, out key))
+                        {
+                            hotKey.Key = key;
+                        }
+                        else
+                        {
+                            return new HotKey();
+                        }
+                        break;
+                }
+            }
+            return hotKey;
+        }
+
+        /// <summary>
+        /// True when both hot keys are set and name the same key and modifiers.
+        /// </summary>
+        public bool IsMatching(HotKey other)
+        {
+            return other != null && !IsEmpty && !other.IsEmpty && IsMatching(other.Key, other.Ctrl, other.Alt, other.Shift, other.Win);
+        }
+
+        /// <summary>
+        /// True when this hot key is set and is the given key with exactly the given modifiers.
+        /// </summary>
+        public bool IsMatching(Keys key, bool ctrl, bool alt, bool shift, bool win)
+        {
+            return !IsEmpty && (key & Keys.KeyCode) == Key && ctrl == Ctrl && alt == Alt && shift == Shift && win == Win;
+        }
+
+        /// <inheritdoc/>
+        public override string ToString()
+        {
+            if (IsEmpty)
+            {
+                return string.Empty;
+            }
+            string text = string.Empty;
+            if (Ctrl) text += "Ctrl + ";
+            if (Alt) text += "Alt + ";
+            if (Shift) text += "Shift + ";
+            if (Win) text += "Win + ";
+            return text + Key;
+        }
+
+        #endregion
+    }
+}
