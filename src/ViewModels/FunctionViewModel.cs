@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using AutoMate.Constructs;
 using AutoMate.Constructs.Collections;
-using AutoMate.Constructs.Collections.Generic;
 using AutoMate.PluginsFactory.UI;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;

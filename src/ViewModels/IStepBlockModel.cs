@@ -1,7 +1,6 @@
 using AM = AutoMate.Tasks;
 using System.Windows;
 using System.ComponentModel;
-using AutoMate.Utilities.v11.ApplicationUtilities;
 
 
 namespace AutoMate.TaskBuilder.ViewModels

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using AM = AutoMate.Tasks;
 using sys = System;
-using AutoMate.Utilities.v11.Tasks;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

@@ -1,8 +1,6 @@
 using System;
-using AutoMate.ExtendedFunctions.SalesforceHelpers;
 using AutoMate.TaskBuilder.Actions.ViewModels;
 using AutoMate.TaskBuilder.VariablesBuilder.ViewModels;
-using AutoMate.Utilities.v11.Tasks;
 using AM = AutoMate.Tasks;
 using sc = System.Collections;
 using System.Windows;

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 
-using Automate.ExtendedFunctions;
 using AutoMate.Constructs.v11;
 using AutoMate.ExpressionBuilder;
 using AutoMate.Importing;
@@ -29,7 +28,6 @@ using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
 using AutoMate.TaskBuilder.Wpf;
 using AutoMate.Utilities.v11;
-using AutoMate.Utilities.v11.WPF.TaskBuilder.Converters;
 using AutoMate.VariableEngine;
 using AutoMate.TaskBuilder.UserControls;
 

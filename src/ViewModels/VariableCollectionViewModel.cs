@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using Automate.ExtendedFunctions;
 using AutoMate.Plugins.Dissection;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.HelpersUI;

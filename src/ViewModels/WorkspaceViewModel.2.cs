@@ -1,8 +1,6 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using AutoMate.ActionPlugin;
 using AutoMate.Builders.Helpers;
-using AutoMate.Communications.CredentialBroker.Client;
-using AutoMate.Constructs.System;
 using AutoMate.Dissection.Common;
 using AutoMate.ExpressionBuilder;
 using AutoMate.Files.Zip;
@@ -25,7 +23,6 @@ using AutoMate.TaskBuilder.Utilities.v11;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.TaskBuilder.Views;
 using AutoMate.Utilities.v11;
-using AutoMate.VariableEngine.Runtime;
 using AutoMate.WinNative;
 using Microsoft.Win32;
 using System;

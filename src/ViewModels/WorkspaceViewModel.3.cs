@@ -1,7 +1,5 @@
 using AutoMate.ActionPlugin;
-using AutoMate.Communications.CredentialBroker.Client;
 using AutoMate.Constructs.v11;
-using AutoMate.Constructs.v11.LegacyV10v3;
 using AutoMate.ExpressionBuilder;
 using AutoMate.ExtendedFunctions;
 using AutoMate.Interpreter.API;
@@ -19,7 +17,6 @@ using AutoMate.Tasks;
 using AutoMate.Utilities.v11;
 using AutoMate.Utilities.WinApi;
 using AutoMate.VariableEngine;
-using AutoMate.VariableEngine.VariablePlatform;
 using ActiproSoftware.Windows.DocumentManagement;
 using System;
 using System.Collections.Generic;

@@ -24,7 +24,6 @@ using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
 using AutoMate.Serialization.V1;
 using AutoMate.TaskBuilder.UI.Plugins;
-using Automate.ExtendedFunctions;
 using Common.Logging;
 using System.Data;
 using System.Diagnostics;
@@ -33,7 +32,6 @@ using System.Windows.Threading;
 using AutoMate.TaskBuilder.UI.ExpressionTree;
 using AutoMate.VariableEngine;
 using AutoMate.WinApi;
-using AutoMate.ExpressionBuilder.UI;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

@@ -12,9 +12,7 @@ using AutoMate.Tasks;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.TaskBuilder.ViewModels.Model;
 using AutoMate.Utilities.v11;
-using AutoMate.Utilities.v11.Audit;
 using AutoMate.ValidationEngine;
-using AutoMate.VariableEngine.Interfaces;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

@@ -23,7 +23,6 @@ using AutoMate.VariableEngine;
 using AutoMate.TaskBuilder.Extensions;
 using AutoMate.TaskBuilder.GeneralWizards.Enumeration;
 using AutoMate.TaskBuilder.ViewModels.Domain;
-using AutoMate.Utilities.MessageBox;
 using AutoMate.Resources.TaskBuilder;
 
 namespace AutoMate.TaskBuilder.ViewModels

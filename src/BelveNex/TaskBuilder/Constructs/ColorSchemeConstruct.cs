@@ -5,10 +5,6 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using BelveNex.Constructs.v11;
-using BelveNex.Resources.TaskBuilder;
-using BelveNex.Utilities;
-using BelveNex.VariableEngine;
 
 namespace BelveNex.TaskBuilder.Constructs
 {

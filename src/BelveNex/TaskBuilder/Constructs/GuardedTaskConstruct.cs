@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BelveNex.Constructs.v11;
-using BelveNex.Utilities.v11;
-using VariableType = BelveNex.Constructs.v11.VariableType;
+using AutoMate.Constructs.v11;
+using AutoMate.Utilities.v11;
+using VariableType = AutoMate.Constructs.v11.VariableType;
 
 namespace BelveNex.TaskBuilder.Constructs
 {
