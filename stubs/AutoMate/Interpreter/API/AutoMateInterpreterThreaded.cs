@@ -15,6 +15,7 @@ using System.Threading;
 using System.Xml.Linq;
 using AutoMate.Constructs.v11;
 using AutoMate.Interpreter.EventArguments;
+using AutoMate.Licensing;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
 using AutoMate.VariableEngine;
@@ -168,6 +169,11 @@ namespace AutoMate.Interpreter.API
         /// Settings the run is made with.
         /// </summary>
         public InterpreterSettingsConstruct TaskSettings { get; set; }
+
+        /// <summary>
+        /// Licence the run is made under.
+        /// </summary>
+        public LicenseKeyInfo License { get; set; }
 
         #endregion
 
