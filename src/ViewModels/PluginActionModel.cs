@@ -19,7 +19,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 
         public string? Name { get; set; }
         public int HelpID { get; set; }
-        public ActionCategory? Category { get; set; }
+        public ActionCategory Category { get; set; }
         public Icon? ImageIcon
         {
             set

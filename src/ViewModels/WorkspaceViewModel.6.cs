@@ -15,7 +15,6 @@ using ActiproSoftware.Windows;
 using AutoMate.ActionPlugin;
 using AutoMate.Plugins;
 using AutoMate.Plugins.Dissection;
-using AutoMate.Plugins.Factories;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Helpers;
 using AutoMate.TaskBuilder.HelpersUI;

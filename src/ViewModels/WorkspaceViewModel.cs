@@ -9,7 +9,6 @@ using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using AutoMate.TaskBuilder.Views.Domain.UserControls;
 using Microsoft.Win32;
-using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Ribbon;
