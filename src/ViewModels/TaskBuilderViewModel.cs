@@ -4,7 +4,6 @@ namespace AutoMate.TaskBuilder.ViewModels
     using AutoMate.Plugins;
     using AutoMate.TaskBuilder.Commands;
     using AutoMate.TaskBuilder.HelpersUI;
-    using AutoMate.TaskBuilder.Tasks;
     using AutoMate.Utilities.v11;
     using System;
     using System.ComponentModel;

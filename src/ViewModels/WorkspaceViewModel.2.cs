@@ -1,10 +1,6 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using AutoMate.ActionPlugin;
-using AutoMate.Communications.CredentialBroker.Client;
-using AutoMate.Constructs.System;
 using AutoMate.ExpressionBuilder;
-using AutoMate.Importing.Constants;
-using AutoMate.Importing.Spywarn;
 using AutoMate.Interpreter;
 using AutoMate.Licensing;
 using AutoMate.PluginsFactory;
@@ -14,7 +10,6 @@ using AutoMate.TaskBuilder.Execution;
 using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.TaskBuilder.Views;
 using AutoMate.Utilities.v11;
-using AutoMate.VariableEngine.Runtime;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

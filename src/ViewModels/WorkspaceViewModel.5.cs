@@ -11,8 +11,6 @@ using AutoMate.Resources.TaskBuilder;
 using AutoMate.Tasks;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.Utilities.v11;
-using AutoMate.Utilities.v11.Audit;
-using AutoMate.VariableEngine.Interfaces;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

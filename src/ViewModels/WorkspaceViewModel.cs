@@ -8,7 +8,6 @@ using InterpreterRESX = AutoMate.Resources.Interpreter.AutoMateInterpreterString
 using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using Microsoft.Win32;
-using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Ribbon;
@@ -18,7 +17,6 @@ using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using AutoMate.VariableEngine;
-using AutoMate.Utilities.MessageBox;
 using AutoMate.Resources.TaskBuilder;
 
 namespace AutoMate.TaskBuilder.ViewModels
