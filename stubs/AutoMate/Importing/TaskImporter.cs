@@ -50,10 +50,16 @@ namespace AutoMate.Importing
     public static class TaskImporter
     {
         /// <summary>
-        /// The password used by the last conversion of an encrypted file, or null. The current
-        /// format keeps its own encryption, so a converted file never needs one.
+        /// The password that opened the last encrypted file converted, or null. The converted
+        /// copy keeps the encryption, so the caller decrypts it with this password.
         /// </summary>
         public static string LastPasswordUsed { get; private set; }
+
+        /// <summary>
+        /// Asks the user for the password of an encrypted task (null when cancelled). When not
+        /// set, a small password window asks.
+        /// </summary>
+        public static Func<string> PasswordPrompt { get; set; }
 
         /// <summary>
         /// Converts the task file at <paramref name="inputPath"/> into the current format at
@@ -102,6 +108,14 @@ namespace AutoMate.Importing
                     {
                         return AML3ConversionResult.UnsupportedVersion;
                     }
+                    if (root.Element("ENCRYPTED") != null)
+                    {
+                        AML3ConversionResult passwordResult = AskPassword(inputPath);
+                        if (passwordResult != AML3ConversionResult.Converted)
+                        {
+                            return passwordResult;
+                        }
+                    }
                     File.Copy(inputPath, outputPath, true);
                     return AML3ConversionResult.Converted;
                 }
@@ -129,6 +143,34 @@ namespace AutoMate.Importing
             {
                 return AML3ConversionResult.BadAccess;
             }
+        }
+
+        /// <summary>
+        /// Asks for the password of an encrypted task file and checks it: Converted when it opens
+        /// the file (it is kept in <see cref="LastPasswordUsed"/>), Cancelled when none is given,
+        /// BadPassword when it is wrong.
+        /// </summary>
+        private static AML3ConversionResult AskPassword(string inputPath)
+        {
+            Func<string> prompt = PasswordPrompt ?? PasswordPromptWindow.Ask;
+            string password = prompt();
+            if (password == null)
+            {
+                return AML3ConversionResult.Cancelled;
+            }
+            try
+            {
+                using (ITaskReader reader = TaskSerializer.DefaultReader)
+                {
+                    reader.Read(new Uri(Path.GetFullPath(inputPath)), password);
+                }
+            }
+            catch (TaskSerializerBadPasswordException)
+            {
+                return AML3ConversionResult.BadPassword;
+            }
+            LastPasswordUsed = password;
+            return AML3ConversionResult.Converted;
         }
 
         /// <summary>
