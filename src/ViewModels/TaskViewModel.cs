@@ -22,16 +22,13 @@ using AutoMate.Plugins;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
-using AutoMate.TaskBuilder.Dissection;
-using AutoMate.TaskBuilder.FunctionParser;
+using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.HelpersUI;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
-using AutoMate.TaskBuilder.Wpf;
 using AutoMate.Utilities.v11;
 using AutoMate.Utilities.v11.WPF.TaskBuilder.Converters;
 using AutoMate.VariableEngine;
-using AutoMate.TaskBuilder.UserControls;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
@@ -941,6 +938,14 @@ namespace AutoMate.TaskBuilder.ViewModels
 			}
 
 			return true;
+		}
+
+		/// <summary>
+		/// The task's name as messages show it: the label without its ".aml" extension.
+		/// </summary>
+		internal string VMLabel
+		{
+			get { return GetTaskName(Label); }
 		}
 
 		internal static string GetTaskName(string label)
