@@ -1,6 +1,4 @@
 using System;
-using AutoMate.TaskBuilder.Actions.ViewModels;
-using AutoMate.TaskBuilder.VariablesBuilder.ViewModels;
 using AM = AutoMate.Tasks;
 using sc = System.Collections;
 using System.Windows;

@@ -7,7 +7,6 @@ using ToolsRESX = AutoMate.Resources.TaskBuilder.AutoMateTaskBuilderTools;
 using InterpreterRESX = AutoMate.Resources.Interpreter.AutoMateInterpreterStringResource;
 using System.Windows.Interop;
 using AutoMate.ActionPlugin;
-using AutoMate.TaskBuilder.Views.Domain.UserControls;
 using Microsoft.Win32;
 using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
@@ -17,12 +16,8 @@ using AutoMate.Importing.UI;
 using System.Windows.Forms.Integration;
 using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
-using AutoMate.TaskBuilder.VariablesStuff;
 using System.Windows.Controls;
 using AutoMate.VariableEngine;
-using AutoMate.TaskBuilder.Extensions;
-using AutoMate.TaskBuilder.GeneralWizards.Enumeration;
-using AutoMate.TaskBuilder.ViewModels.Domain;
 using AutoMate.Resources.TaskBuilder;
 
 namespace AutoMate.TaskBuilder.ViewModels
