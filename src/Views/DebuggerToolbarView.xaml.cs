@@ -23,5 +23,20 @@ namespace AutoMate.TaskBuilder.Views
             InitializeComponent();
         }
         #endregion
+
+        #region Event Handlers
+        /// <summary>
+        /// The view model carries the workspace's debugger command bindings; attaching them here
+        /// lets the toolbar's buttons and shortcuts reach them from this separate window.
+        /// </summary>
+        private void PresentationBase_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            AutoMate.TaskBuilder.ViewModels.ViewModelBase viewModel = e.NewValue as AutoMate.TaskBuilder.ViewModels.ViewModelBase;
+            if (viewModel != null)
+            {
+                this.CommandBindings.AddRange(viewModel.CommandBindings);
+            }
+        }
+        #endregion
     }
 }
