@@ -1,5 +1,4 @@
 using AutoMate.TaskBuilder.ViewModels;
-using AutoMateInterfaces;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;

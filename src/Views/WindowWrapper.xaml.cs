@@ -1,4 +1,3 @@
-using AutoMate.TaskBuilder.Utilities;
 using AutoMate.TaskBuilder.ViewModels;
 using System;
 using System.Windows;
