@@ -1,0 +1,98 @@
+// Stand-in for the ribbon command of the Actipro ribbon library
+// (ActiproSoftware.Windows.Controls.Ribbon.Input.RibbonCommand): a WPF RoutedUICommand that also
+// carries the caption, large and small images shown by ribbon controls, and a free Tag. Its
+// InputGestures raise the handlers of CommandBindings for it, as for any routed command.
+using System;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace ActiproSoftware.Windows.Controls.Ribbon.Input
+{
+    /// <summary>
+    /// A routed command with a caption and images.
+    /// </summary>
+    public class RibbonCommand : RoutedUICommand
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Creates a command without caption or images.
+        /// </summary>
+        /// <param name="name">The command name.</param>
+        /// <param name="ownerType">The type that owns the command.</param>
+        public RibbonCommand(string name, Type ownerType)
+            : this(name, ownerType, null, null, null)
+        {
+        }
+
+        /// <summary>
+        /// Creates a command with a caption.
+        /// </summary>
+        public RibbonCommand(string name, Type ownerType, string label)
+            : this(name, ownerType, label, null, null)
+        {
+        }
+
+        /// <summary>
+        /// Creates a command with a caption and a large image.
+        /// </summary>
+        public RibbonCommand(string name, Type ownerType, string label, string imageSourceLargeUri)
+            : this(name, ownerType, label, imageSourceLargeUri, null)
+        {
+        }
+
+        /// <summary>
+        /// Creates a command with a caption and large and small images (pack paths or null).
+        /// </summary>
+        public RibbonCommand(string name, Type ownerType, string label, string imageSourceLargeUri, string imageSourceSmallUri)
+            : base(label ?? string.Empty, name, ownerType)
+        {
+            this.UIProvider = new RibbonCommandUIProvider(label, imageSourceLargeUri, imageSourceSmallUri);
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the caption.
+        /// </summary>
+        public string Label
+        {
+            get { return this.UIProvider.Label; }
+            set
+            {
+                this.UIProvider.Label = value;
+                this.Text = value ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Gets the large image, or null.
+        /// </summary>
+        public ImageSource ImageSourceLarge
+        {
+            get { return this.UIProvider.ImageSourceLarge; }
+        }
+
+        /// <summary>
+        /// Gets the small image, or null.
+        /// </summary>
+        public ImageSource ImageSourceSmall
+        {
+            get { return this.UIProvider.ImageSourceSmall; }
+        }
+
+        /// <summary>
+        /// Gets or sets any object the application attaches to the command.
+        /// </summary>
+        public object Tag { get; set; }
+
+        /// <summary>
+        /// Gets the caption and images of the command.
+        /// </summary>
+        internal RibbonCommandUIProvider UIProvider { get; private set; }
+
+        #endregion
+    }
+}

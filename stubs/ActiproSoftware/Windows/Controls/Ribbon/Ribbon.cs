@@ -1,0 +1,15 @@
+// Stand-in for the ribbon of the Actipro ribbon library
+// (ActiproSoftware.Windows.Controls.Ribbon.Ribbon), built on a plain WPF TabControl: each tab
+// (a TabItem) holds ribbon Groups of Buttons and SplitButtons. RibbonCommands name this type as
+// their owner.
+using System.Windows.Controls;
+
+namespace ActiproSoftware.Windows.Controls.Ribbon
+{
+    /// <summary>
+    /// A ribbon: tabs of command groups.
+    /// </summary>
+    public class Ribbon : TabControl
+    {
+    }
+}
