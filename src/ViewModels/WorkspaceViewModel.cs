@@ -4,9 +4,7 @@ using AutoMate.Plugins.UI;
 using AutoMate.Plugins;
 using System.Windows.Interop;
 using AutoMate.ActionPlugin;
-using AutoMate.TaskBuilder.Views.Domain.UserControls;
 using Microsoft.Win32;
-using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Ribbon;
@@ -14,13 +12,8 @@ using AutoMate.Importing.UI;
 using System.Windows.Forms.Integration;
 using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
-using AutoMate.TaskBuilder.VariablesStuff;
 using System.Windows.Controls;
 using AutoMate.VariableEngine;
-using AutoMate.TaskBuilder.Extensions;
-using AutoMate.TaskBuilder.GeneralWizards.Enumeration;
-using AutoMate.TaskBuilder.ViewModels.Domain;
-using AutoMate.Utilities.MessageBox;
 using AutoMate.Resources.TaskBuilder;
 
 namespace AutoMate.TaskBuilder.ViewModels
