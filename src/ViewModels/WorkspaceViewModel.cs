@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using AutoMate.TaskBuilder.Views;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Ribbon;
-using AutoMate.Importing.UI;
 using System.Windows.Forms.Integration;
 using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
