@@ -8,6 +8,7 @@ namespace Microsoft.Office.Interop.Outlook
     [global::System.Reflection.DefaultMember("Item")]
     [global::System.Runtime.InteropServices.Guid("0006303C-0000-0000-C000-000000000046")]
     [global::System.Runtime.InteropServices.TypeIdentifier]
+    [global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     public interface Attachments : global::System.Collections.IEnumerable
     {
         /// <summary>
@@ -27,6 +28,7 @@ namespace Microsoft.Office.Interop.Outlook
     [global::System.Runtime.InteropServices.TypeIdentifier]
     [global::System.Runtime.InteropServices.Guid("00063034-0000-0000-C000-000000000046")]
     [global::System.Runtime.InteropServices.ComImport]
+    [global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     public interface _MailItem
     {
         [global::System.Runtime.InteropServices.DispId(63509)]
@@ -98,5 +100,57 @@ namespace Microsoft.Office.Interop.Outlook
         olDistributionListItem = 7,
         olMobileItemSMS = 11,
         olMobileItemMMS = 12
+    }
+
+    /// <summary>
+    /// Outlook's Application object as created by <c>new Application()</c>: the coclass
+    /// interface, which the compiler turns into the creation of <see cref="ApplicationClass"/>.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImport]
+    [global::System.Runtime.InteropServices.Guid("00063001-0000-0000-C000-000000000046")]
+    [global::System.Runtime.InteropServices.CoClass(typeof(ApplicationClass))]
+    [global::System.Runtime.InteropServices.TypeIdentifier]
+    public interface Application : _Application
+    {
+    }
+
+    /// <summary>
+    /// The Outlook Application interface; only CreateItem is declared, called through IDispatch
+    /// by its DispId.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImport]
+    [global::System.Runtime.InteropServices.Guid("00063001-0000-0000-C000-000000000046")]
+    [global::System.Runtime.InteropServices.TypeIdentifier]
+    [global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+    public interface _Application
+    {
+        /// <summary>
+        /// Creates a new, unsaved item of the given type (a _MailItem for olMailItem).
+        /// </summary>
+        [global::System.Runtime.InteropServices.DispId(266)]
+        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.IDispatch)]
+        object CreateItem([global::System.Runtime.InteropServices.In] OlItemType ItemType);
+    }
+
+    /// <summary>
+    /// The Outlook Application coclass; creating it starts (or connects to) Outlook through COM.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImport]
+    [global::System.Runtime.InteropServices.Guid("0006F03A-0000-0000-C000-000000000046")]
+    [global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
+    public class ApplicationClass
+    {
+    }
+
+    /// <summary>
+    /// An attachment of an Outlook item, as returned by Attachments.Add; no member is used.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImport]
+    [global::System.Runtime.InteropServices.Guid("00063007-0000-0000-C000-000000000046")]
+    [global::System.Runtime.InteropServices.TypeIdentifier]
+    [global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Attachment
+    {
     }
 }
