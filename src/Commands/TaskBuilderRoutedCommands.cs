@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using AutoMate.Resources.TaskBuilder;
-using ActiproSoftware.Windows.Controls.Ribbon;
 using ActiproSoftware.Windows.Controls.Ribbon.Input;
 
 namespace AutoMate.TaskBuilder.Commands

@@ -19,7 +19,6 @@ using AutoMate.Tasks;
 using AutoMate.Utilities.WinApi.Processes;
 using AutoMate.Utilities.v11;
 using AutoMateVariables = AutoMate.VariableEngine;
-using ActiproSoftware.Windows.Controls.Docking;
 using System.IO;
 using AutoMate.Utilities.WinApi.GlobalHook;
 

@@ -1,4 +1,3 @@
-using ActiproSoftware.Windows.Controls.Docking;
 using AutoMate.ActionPlugin;
 using AutoMate.Communications.CredentialBroker.Client;
 using AutoMate.Constructs.System;

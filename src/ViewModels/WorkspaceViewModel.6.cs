@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 
-using ActiproSoftware.Windows;
 
 using AutoMate.ActionPlugin;
 using AutoMate.Plugins;

@@ -10,8 +10,6 @@ using AutoMate.ActionPlugin;
 using Microsoft.Win32;
 using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
-using ActiproSoftware.Windows.Controls.Docking;
-using ActiproSoftware.Windows.Controls.Ribbon;
 using AutoMate.Importing.UI;
 using System.Windows.Forms.Integration;
 using AutoMate.Importing;

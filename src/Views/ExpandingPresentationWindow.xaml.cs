@@ -6,7 +6,6 @@ using AutoMate.TaskBuilder.ViewModels;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.HelpersUI;
 using System.Windows.Interop;
-using ActiproSoftware.Windows;
 
 namespace AutoMate.TaskBuilder.Views;
 
