@@ -109,7 +109,7 @@ namespace ActiproSoftware.Windows.DocumentManagement
             foreach (IDocumentReference document in m_Documents)
             {
                 var element = new XElement(DocumentElementName,
-                    new XAttribute("Location", document.Location.OriginalString),
+                    new XAttribute("Location", document.Location.IsAbsoluteUri ? document.Location.AbsoluteUri : document.Location.OriginalString),
                     new XAttribute("LastOpened", document.LastOpenedDateTime.ToString("o", CultureInfo.InvariantCulture)),
                     new XAttribute("IsPinned", document.IsPinnedRecentDocument));
                 if (document.Description != null)

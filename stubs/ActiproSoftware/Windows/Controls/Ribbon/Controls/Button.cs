@@ -40,6 +40,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
         public static readonly DependencyProperty IsLargeProperty = DependencyProperty.Register("IsLarge", typeof(bool), typeof(Button), new FrameworkPropertyMetadata(false, OnAppearanceChanged));
 
         private object m_GeneratedContent;
+        private object m_GeneratedToolTip;
         private bool m_IsGenerating;
 
         #endregion
@@ -156,7 +157,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
                 m_IsGenerating = false;
             }
 
-            if (this.ReadLocalValue(ToolTipProperty) == DependencyProperty.UnsetValue || this.ToolTip is string)
+            if (this.ReadLocalValue(ToolTipProperty) == DependencyProperty.UnsetValue || (m_GeneratedToolTip != null && Equals(this.ToolTip, m_GeneratedToolTip)))
             {
                 var routed = this.Command as RoutedCommand;
                 KeyGesture gesture = routed != null ? routed.InputGestures.OfType<KeyGesture>().FirstOrDefault() : null;
@@ -165,7 +166,8 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
                 {
                     tip = string.Format("{0} ({1})", label, gesture.GetDisplayStringForCulture(System.Globalization.CultureInfo.CurrentUICulture));
                 }
-                this.ToolTip = string.IsNullOrEmpty(tip) ? null : tip;
+                m_GeneratedToolTip = string.IsNullOrEmpty(tip) ? null : tip;
+                this.ToolTip = m_GeneratedToolTip;
             }
         }
 
