@@ -1,6 +1,4 @@
 using System;
-using AutoMate.ExtendedFunctions.SalesforceHelpers;
-using AutoMate.Utilities.v11.Tasks;
 using AM = AutoMate.Tasks;
 using sc = System.Collections;
 using System.Windows;

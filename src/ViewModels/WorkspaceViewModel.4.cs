@@ -21,13 +21,11 @@ using AutoMate.TaskBuilder.Views;
 using AutoMate.Utilities.v11;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
-using Automate.ExtendedFunctions;
 using System.Data;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using AutoMate.VariableEngine;
-using AutoMate.ExpressionBuilder.UI;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {

@@ -14,7 +14,6 @@ using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using AutoMate.Plugins;
 using AutoMate.Plugins.Dissection;
-using AutoMate.Plugins.Factories;
 using AutoMate.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.Helpers;
 using AutoMate.TaskBuilder.HelpersUI;

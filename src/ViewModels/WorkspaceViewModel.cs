@@ -8,7 +8,6 @@ using InterpreterRESX = AutoMate.Resources.Interpreter.AutoMateInterpreterString
 using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using Microsoft.Win32;
-using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
 using AutoMate.Importing.UI;
 using System.Windows.Forms.Integration;
@@ -16,7 +15,6 @@ using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using AutoMate.VariableEngine;
-using AutoMate.Utilities.MessageBox;
 using AutoMate.Resources.TaskBuilder;
 
 namespace AutoMate.TaskBuilder.ViewModels

@@ -6,10 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
 using AutoMate.TaskBuilder;
-using BelveNex.Constructs.v11;
-using BelveNex.Resources.TaskBuilder;
-using BelveNex.Utilities;
-using BelveNex.VariableEngine;
 
 namespace BelveNex.TaskBuilder.Constructs
 {
