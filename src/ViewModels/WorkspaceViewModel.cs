@@ -6,8 +6,6 @@ using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using Microsoft.Win32;
 using AutoMate.TaskBuilder.Views;
-using ActiproSoftware.Windows.Controls.Docking;
-using ActiproSoftware.Windows.Controls.Ribbon;
 using System.Windows.Forms.Integration;
 using AutoMate.Importing;
 using System.Windows.Controls.Primitives;
