@@ -15,18 +15,19 @@ namespace AutoMate.Constructs.v11
     {
         #region Member Variables
         /// <summary>
-        /// Matches a credential attribute of a step's markup, such as CREDENTIAL="Admin" or
-        /// RUNASCREDENTIAL="Admin": an attribute whose name holds the word CREDENTIAL.
+        /// Matches a credential attribute of a step's markup: an attribute whose name ends in
+        /// CREDENTIAL or CREDENTIALNAME, such as CREDENTIAL="Admin" or RUNASCREDENTIAL="Admin".
         /// </summary>
         private static readonly Regex s_CredentialAttribute = new Regex(
-            @"\s*\b(?<name>[A-Z_]*CREDENTIAL[A-Z_]*)\s*=\s*""(?<value>[^""]*)""",
+            @"\s+(?<name>[A-Z_]*CREDENTIAL(NAME)?)\s*=\s*""(?<value>[^""]*)""",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
         #endregion
 
         #region Methods
         /// <summary>
         /// Removes from the text every credential attribute that names a credential not in the
-        /// allowed list. With no list (null) every credential is allowed.
+        /// allowed list (names match in any letter case). An empty list allows none; no list (null)
+        /// allows all. A value holding an expression (%...%) is worked out at run time and is kept.
         /// </summary>
         /// <param name="text">The markup to clean; replaced by the cleaned markup.</param>
         /// <param name="allowedCredentialNames">The names of the credentials the user may use.</param>
@@ -43,7 +44,7 @@ namespace AutoMate.Constructs.v11
             text = s_CredentialAttribute.Replace(text, match =>
             {
                 string name = match.Groups["value"].Value;
-                if (name.Length == 0 || allowed.Contains(name))
+                if (name.Length == 0 || name.Contains("%") || allowed.Contains(name))
                 {
                     return match.Value;
                 }
