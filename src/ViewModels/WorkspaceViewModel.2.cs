@@ -1,8 +1,6 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using AutoMate.ActionPlugin;
 using AutoMate.ExpressionBuilder;
-using AutoMate.Importing.Constants;
-using AutoMate.Importing.Spywarn;
 using AutoMate.Interpreter;
 using AutoMate.Licensing;
 using AutoMate.PluginsFactory;

@@ -8,7 +8,6 @@ using InterpreterRESX = AutoMate.Resources.Interpreter.AutoMateInterpreterString
 using System.Windows.Interop;
 using AutoMate.ActionPlugin;
 using Microsoft.Win32;
-using AutoMate.PluginsFactory.UI.Core;
 using AutoMate.TaskBuilder.Views;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Ribbon;
