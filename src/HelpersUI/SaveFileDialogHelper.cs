@@ -14,7 +14,7 @@ namespace AutoMate.TaskBuilder.HelpersUI
         /// Shows a save dialog on the UI thread and returns the chosen path as a Uri, or null when
         /// the user cancels.
         /// </summary>
-        public static Uri GetUri(string title, string filepath, string defaultExtension, string filter, bool overwritePrompt)
+        public static Uri GetUri(string title, string filepath, string defaultExtension, string filter, bool overwritePrompt = true)
         {
             Uri _returnResult = null;
 

@@ -202,8 +202,8 @@ namespace AutoMate.TaskBuilder.ViewModels
                     RaisePropertyChanged(nameof(PluginActivityModel));
                     RaisePropertyChanged(nameof(ActivityName));
                     RaisePropertyChanged(nameof(ActionName));
-                    RaisePropertyChanged(nameof(Icon));
-                    RaisePropertyChanged(nameof(IsActive));
+                    RaisePropertyChanged("Icon");
+                    RaisePropertyChanged("IsActive");
                 }
             }
         }

@@ -685,7 +685,7 @@ namespace AutoMate.TaskBuilder.ViewModels
       {
         if (step is IStepBlock)
         {
-          steps.AddRange(StepModelBase.StepsFromIStepBlock((IStepBlock)step));
+          steps.AddRange(StepModelBase.StepsFromIStepBlock(step));
         }
         else
         {
@@ -1084,13 +1084,13 @@ namespace AutoMate.TaskBuilder.ViewModels
       {
         var activityStep = (ActivityStepModel)step;
         if (activityStep.IsVariableStep() || activityStep.IsArrayStep() || activityStep.IsJsonObjectStep() ||
-            activityStep.StepType == AutoMate.Tasks.StepType.CreateObject || activityStep.StepType == StepType.CreateJsonObject ||
+            activityStep.StepType == StepType.CreateObject || activityStep.StepType == StepType.CreateJsonObject ||
             activityStep.DatasetCreated.Count > 0 || activityStep.DatasetChangeNeeded)
         {
           activityStep.DatasetChangeNeeded = false;
           UpdateStepChangedStatus(m_VariableCollection, activityStep);
         }
-        else if (step.StepType == AutoMate.Tasks.StepType.Label)
+        else if (step.StepType == StepType.Label)
         {
           UpdateStepChangedStatus(m_LabelCollection, activityStep);
         }
@@ -1818,7 +1818,7 @@ namespace AutoMate.TaskBuilder.ViewModels
       }
     }
 
-    internal void DeselectSteps(StepModelBase exclude)
+    internal void DeselectSteps(StepModelBase exclude = null)
     {
       foreach (StepModelBase step in m_Steps)
       {
@@ -2428,38 +2428,38 @@ namespace AutoMate.TaskBuilder.ViewModels
       {
         switch (modelItem.StepType)
         {
-          case AutoMate.Tasks.StepType.Loop:
-          case AutoMate.Tasks.StepType.If:
-          case AutoMate.Tasks.StepType.Case:
-          case AutoMate.Tasks.StepType.Select:
+          case StepType.Loop:
+          case StepType.If:
+          case StepType.Case:
+          case StepType.Select:
             viewItem = new ActivityBlockViewModel(this, modelItem);
             break;
 
-          case AutoMate.Tasks.StepType.Comment:
+          case StepType.Comment:
             viewItem = new CommentViewModel(this, modelItem);
             break;
 
-          case AutoMate.Tasks.StepType.Region:
+          case StepType.Region:
             viewItem = new RegionViewModel(this, modelItem);
             break;
 
-          case AutoMate.Tasks.StepType.EndRegion:
+          case StepType.EndRegion:
             viewItem = new EndRegionViewModel(this, modelItem);
             break;
 
-          case AutoMate.Tasks.StepType.Executable:
-          case AutoMate.Tasks.StepType.CreateVariable:
-          case AutoMate.Tasks.StepType.CreateType:
-          case AutoMate.Tasks.StepType.CreateArray:
-          case AutoMate.Tasks.StepType.CreateDataset:
-          case AutoMate.Tasks.StepType.CreateObject:
-          case AutoMate.Tasks.StepType.CreateJsonObject:
-          case AutoMate.Tasks.StepType.EndLoop:
-          case AutoMate.Tasks.StepType.Else:
-          case AutoMate.Tasks.StepType.EndIf:
-          case AutoMate.Tasks.StepType.EndCase:
-          case AutoMate.Tasks.StepType.EndSelect:
-          case AutoMate.Tasks.StepType.NotRecognized:
+          case StepType.Executable:
+          case StepType.CreateVariable:
+          case StepType.CreateType:
+          case StepType.CreateArray:
+          case StepType.CreateDataset:
+          case StepType.CreateObject:
+          case StepType.CreateJsonObject:
+          case StepType.EndLoop:
+          case StepType.Else:
+          case StepType.EndIf:
+          case StepType.EndCase:
+          case StepType.EndSelect:
+          case StepType.NotRecognized:
           default:
             viewItem = new ActivityViewModel(this, modelItem);
             break;

@@ -12,6 +12,7 @@ using AutoMate.TaskBuilder.Commands;
 using AutoMate.TaskBuilder.Constructs;
 using BelveNex.TaskBuilder.Constructs;
 using AutoMate.TaskBuilder.HelpersUI;
+using AutoMate.Tasks;
 
 #endregion
 

@@ -3254,7 +3254,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 				{
 					// FileMode.Create truncates an existing file. A write that fails part-way can
 					// leave it incomplete until a later attempt succeeds.
-					FileStream saveStream = new FileStream(path, FileMode.Create, System.Security.AccessControl.FileSystemRights.WriteData, FileShare.Write, 2096, FileOptions.None);
+					FileStream saveStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Write, 2096, FileOptions.None);
 					xmlSerializer.Serialize(saveStream, this);
 					saveStream.Flush();
 					saveStream.Close();

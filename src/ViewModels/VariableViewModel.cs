@@ -33,10 +33,10 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 		/// <param name="isDynamicallyCreated">True for variables that are created as the result of a dialog or a structured additional</param>
 		/// <param name="step"></param>
-		public VariableViewModel(ActivityStepModel step, bool isDynamicallyCreated = false)
+		public VariableViewModel(StepModelBase step, bool isDynamicallyCreated = false)
 		{
 			//if the step is null or there is no Aml, proceeding will throw an error
-			if (step == null || step.Aml == null)
+			if (!(step is ActivityStepModel) || ((ActivityStepModel)step).Aml == null)
 				throw new NotSupportedException("Trying to load a non-Activity step as a Variable step");
 
 			//set if this variable is a component of a dynamically created variable

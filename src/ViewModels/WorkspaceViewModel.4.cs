@@ -75,7 +75,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                                     {
                                         // AllSteps serializes the whole task, not only a
                                         // selection.
-                                        var task = m_SelectedTask.ToTask(saveAsMacro: false, context: TaskExecutionContext.AllSteps);
+                                        var task = m_SelectedTask.ToTask(false, TaskExecutionContext.AllSteps);
                                         writer.WriteAs(task, new Uri(dlg.FileName));
                                     }
                                 }
@@ -997,7 +997,7 @@ namespace AutoMate.TaskBuilder.ViewModels
         {
             var amlRetuned = stepModel.AmlMarkup;
 
-            var stepIStep = stepModel.ToIStep();
+            var stepIStep = stepModel.ToIStep(null);
             // The VersionId is written into the AML only when the step has one. Otherwise the
             // markup passes through unchanged at this stage.
             if (!string.IsNullOrEmpty(stepIStep.VersionId))

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
@@ -9,6 +10,7 @@ namespace AutoMate.TaskBuilder.ViewModels
     {
         #region Private Fields
         private TimeSpan m_VMElapedTime;
+        private readonly List<PluginCommandLineModel> m_PluginCommandLineModels = new List<PluginCommandLineModel>();
         #endregion
 
         #region Execution Properties
@@ -34,6 +36,24 @@ namespace AutoMate.TaskBuilder.ViewModels
                     RaisePropertyChanged("VMElapedTime");
                 }
             }
+        }
+
+        /// <summary>
+        /// The command lines of the AML view that the simulator side of the execution manager
+        /// steps through. No command of the program starts that side (runs and debugging go
+        /// through the task runtime), so the list stays empty.
+        /// </summary>
+        internal List<PluginCommandLineModel> PluginCommandLineModels
+        {
+            get { return m_PluginCommandLineModels; }
+        }
+
+        /// <summary>
+        /// The root command lines of the AML view, as an array.
+        /// </summary>
+        internal PluginCommandLineModel[] GetWorkspaceAMLPluginRootCommandLineModels()
+        {
+            return m_PluginCommandLineModels.ToArray();
         }
         #endregion
     }

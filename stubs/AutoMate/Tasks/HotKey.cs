@@ -100,6 +100,14 @@ namespace AutoMate.Tasks
         }
 
         /// <summary>
+        /// True when this hot key is set and is the key the runtime's keyboard hook reports.
+        /// </summary>
+        public bool IsMatching(AutoMate.Interpreter.EventArguments.KeyEventArgs e)
+        {
+            return e != null && IsMatching(e.KeyData, e.IsCtrlDown, e.IsAltDown, e.IsShiftDown, e.IsWinDown);
+        }
+
+        /// <summary>
         /// True when this hot key is set and is the given key with exactly the given modifiers.
         /// </summary>
         public bool IsMatching(Keys key, bool ctrl, bool alt, bool shift, bool win)

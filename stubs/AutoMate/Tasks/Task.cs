@@ -263,7 +263,7 @@ namespace AutoMate.Tasks
         public string Description { get; set; }
 
         /// <summary>When the file was attached.</summary>
-        public DateTime DateAttached { get; set; }
+        public DateTimeOffset DateAttached { get; set; }
 
         /// <summary>The file's bytes.</summary>
         public byte[] Content { get; set; }

@@ -505,7 +505,7 @@ namespace BelveNex.TaskBuilder.Constructs
             // transparent value and the element it styles would draw invisibly.
             switch (presetColorScheme) 
             {
-                case ColorScheme.BelveNex_10:
+                case ColorScheme.AutoMate_10:
                 {
                     BlockDelimiterColor = Colors.SkyBlue;
                     BreakpointColumnBackgroundColor = Colors.WhiteSmoke;
@@ -540,7 +540,7 @@ namespace BelveNex.TaskBuilder.Constructs
                 }
                 // This preset differs from the one above only in a fixed navy selection, a silver
                 // index column and black step indexes.
-                case ColorScheme.BelveNex_9:
+                case ColorScheme.AutoMate_9:
                 {
                     BlockDelimiterColor = Colors.SkyBlue;
                     BreakpointColumnBackgroundColor = Colors.WhiteSmoke;
@@ -572,7 +572,7 @@ namespace BelveNex.TaskBuilder.Constructs
                     break;
                 }
                 // This preset matches the one above except that comments are drawn in red.
-                case ColorScheme.BelveNex_6:
+                case ColorScheme.AutoMate_6:
                 {
                     BlockDelimiterColor = Colors.SkyBlue;
                     BreakpointColumnBackgroundColor = Colors.WhiteSmoke;
@@ -605,7 +605,7 @@ namespace BelveNex.TaskBuilder.Constructs
                 }
                 // Running steps are purple here, and selected steps are teal with black text
                 // rather than white.
-                case ColorScheme.BelveNex_5:
+                case ColorScheme.AutoMate_5:
                 {
                     BlockDelimiterColor = Colors.SkyBlue;
                     BreakpointColumnBackgroundColor = Colors.WhiteSmoke;

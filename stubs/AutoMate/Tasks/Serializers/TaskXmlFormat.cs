@@ -161,8 +161,8 @@ namespace AutoMate.Tasks.Serializers
             foreach (XElement element in content.Elements("ATTACHMENT"))
             {
                 string source = (string)element.Attribute("SOURCE");
-                DateTime date;
-                DateTime.TryParse((string)element.Attribute("DATE"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date);
+                DateTimeOffset date;
+                DateTimeOffset.TryParse((string)element.Attribute("DATE"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date);
                 task.Attachments.Add(new Attachment((string)element.Attribute("UID"))
                 {
                     Name = (string)element.Attribute("NAME"),
