@@ -23,6 +23,7 @@ namespace AutoMate.TaskBuilder.Views
             InitializeComponent();
 
             this.Topmost = keepTopMost;
+            this.Closing += new System.ComponentModel.CancelEventHandler(Window_Closing);
 
             // Only topmost windows hook these events, to win focus back and to undo minimizing.
             // Other windows behave normally.
