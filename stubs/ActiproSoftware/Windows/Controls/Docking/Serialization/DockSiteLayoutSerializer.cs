@@ -76,6 +76,11 @@ namespace ActiproSoftware.Windows.Controls.Docking.Serialization
                 {
                     window.IsOpen = isOpen.Value;
                 }
+                else if (window != null && isOpen == true)
+                {
+                    // A window the layout leaves open is reported as opened, as the restore opens it.
+                    dockSite.OpenWindow(window);
+                }
             }
         }
 
