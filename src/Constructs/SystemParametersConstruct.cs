@@ -72,15 +72,28 @@ namespace AutoMate.TaskBuilder.Constructs
             m_ConstantNames.Clear();
             m_CredentialList.Clear();
             m_CredentialSecrets.Clear();
-            // Filling the lists needs the members of the settings construct (an outside library
-            // type): its connection strings, constants and credentials.
+            // The runtime settings carry the credentials; they name no connection strings or
+            // constants, so those lists stay empty.
+            foreach (InterpreterCredential credential in settings.Credentials.Where(c => !string.IsNullOrEmpty(c.Name)))
+            {
+                if (!m_CredentialSecrets.ContainsKey(credential.Name))
+                {
+                    m_CredentialList.Add(new CredentialViewModel { Name = credential.Name });
+                }
+                m_CredentialSecrets[credential.Name] = credential.Password ?? string.Empty;
+            }
         }
 
         /// <summary>
-        /// The names of the credentials, in the form AML steps refer to them.
+        /// The names of the credentials, in the form AML steps refer to them; null while no server
+        /// parameters are loaded, so that steps keep the credentials they name.
         /// </summary>
         public List<string> GetAMLCredentialNames()
         {
+            if (Settings == null)
+            {
+                return null;
+            }
             return m_CredentialSecrets.Keys.OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList();
         }
 

@@ -8,5 +8,9 @@ namespace AutoMate.ActionPlugin
     /// </summary>
     public class CredentialViewModel
     {
+        /// <summary>
+        /// The name the credential is chosen by.
+        /// </summary>
+        public string Name { get; set; }
     }
 }

@@ -78,5 +78,10 @@ namespace AutoMate.Constructs.v11
         /// User account of the credential.
         /// </summary>
         public string UserName { get; set; }
+
+        /// <summary>
+        /// Password of the credential's user account.
+        /// </summary>
+        public string Password { get; set; }
     }
 }
