@@ -4,7 +4,6 @@ using AutoMate.Importing;
 using AutoMate.Licensing;
 using AutoMate.Plugins;
 using AutoMate.Plugins.UI;
-using AutoMate.PluginsFactory.Core;
 using AutoMate.PluginsFactory.UI;
 using AutoMate.Resources.TaskBuilder;
 using AutoMate.TaskBuilder.Constructs;

@@ -3,7 +3,6 @@ using AutoMate.Constructs.v11;
 using AutoMate.ExpressionBuilder;
 using AutoMate.ExtendedFunctions;
 using AutoMate.Interpreter.API;
-using AutoMate.Interpreter.TaskInterpreters;
 using AutoMate.Plugins;
 using AutoMate.Plugins.Dissection;
 using AutoMate.TaskBuilder.Commands;
@@ -27,7 +26,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using TaskInterpreter = AutoMate.Interpreter.TaskInterpreters.v11.TaskInterpreter;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
