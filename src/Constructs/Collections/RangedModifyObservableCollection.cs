@@ -36,35 +36,40 @@ namespace AutoMate.Constructs.Collections
 
         #region IRangedList
         /// <summary>
-        /// Inserts each entry's item at its index, in list order.
+        /// Inserts each entry's item at its index, the index it has once all entries are in; the
+        /// entries are inserted lowest index first, and announced in that order.
         /// </summary>
         public void InsertMany(List<RangedListTransactionItem> items)
         {
             CheckReentrancy();
-            foreach (RangedListTransactionItem item in items)
+            List<RangedListTransactionItem> ordered = items.OrderBy(i => i.Index).ToList();
+            foreach (RangedListTransactionItem item in ordered)
             {
                 Items.Insert(item.Index, (T)item.Item);
             }
-            RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)items));
+            RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)ordered));
         }
 
         /// <summary>
-        /// Removes the item at each entry's index, in list order.
+        /// Removes the item at each entry's index, the index it has before any is removed; the
+        /// entries are removed highest index first, and announced in that order.
         /// </summary>
         public void RemoveMany(List<RangedListTransactionItem> items)
         {
             CheckReentrancy();
-            foreach (RangedListTransactionItem item in items)
+            List<RangedListTransactionItem> ordered = items.OrderByDescending(i => i.Index).ToList();
+            foreach (RangedListTransactionItem item in ordered)
             {
                 Items.RemoveAt(item.Index);
             }
-            RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)items));
+            RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)ordered));
         }
 
         /// <summary>
         /// Moves the entries' items to newIndex. A converge move gathers the items, in list order,
-        /// into one block starting at newIndex; otherwise the block at newIndex is taken out and
-        /// each item is put back at its entry's index.
+        /// into one block put in before the item at newIndex; otherwise (the undo of a converge
+        /// move to newIndex) that block is taken out and each item is put back at its entry's
+        /// index.
         /// </summary>
         public void MoveMany(List<RangedListTransactionItem> items, int newIndex, bool isConverge = true)
         {
@@ -91,15 +96,19 @@ namespace AutoMate.Constructs.Collections
             }
             else
             {
+                // The converged block starts at newIndex less the moved items that stood above it
+                // (a move down), and is announced as the old index, where MirrorList takes it out.
+                int blockIndex = newIndex - items.Count(i => i.Index < newIndex);
+                List<RangedListTransactionItem> ordered = items.OrderBy(i => i.Index).ToList();
                 for (int i = 0; i < items.Count; i++)
                 {
-                    Items.RemoveAt(newIndex);
+                    Items.RemoveAt(blockIndex);
                 }
-                foreach (RangedListTransactionItem item in items)
+                foreach (RangedListTransactionItem item in ordered)
                 {
                     Items.Insert(item.Index, (T)item.Item);
                 }
-                RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, (object)items, newIndex, newIndex));
+                RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, (object)ordered, newIndex, blockIndex));
             }
         }
 
