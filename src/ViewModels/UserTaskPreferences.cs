@@ -103,7 +103,8 @@ namespace AutoMate.TaskBuilder.ViewModels
         }
 
         /// <summary>
-        /// Reads the preferences from the given file; a task without a file keeps empty lists.
+        /// Reads the preferences from the given file; a task without a file, or with a damaged one,
+        /// keeps empty lists, so the task itself still opens.
         /// </summary>
         public void LoadFile(string path)
         {
@@ -113,7 +114,15 @@ namespace AutoMate.TaskBuilder.ViewModels
             }
             using (FileStream stream = File.OpenRead(path))
             {
-                UserTaskPreferences read = (UserTaskPreferences)new XmlSerializer(typeof(UserTaskPreferences)).Deserialize(stream);
+                UserTaskPreferences read;
+                try
+                {
+                    read = (UserTaskPreferences)new XmlSerializer(typeof(UserTaskPreferences)).Deserialize(stream);
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
                 Bookmarks = read.Bookmarks;
                 Breakpoints = read.Breakpoints;
                 Watches = read.Watches;
