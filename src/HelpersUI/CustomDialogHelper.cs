@@ -524,7 +524,7 @@ namespace AutoMate.TaskBuilder.HelpersUI
                         break;
                 }
 
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch { }
         }

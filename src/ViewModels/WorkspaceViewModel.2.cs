@@ -167,6 +167,8 @@ namespace AutoMate.TaskBuilder.ViewModels
             // available.
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.TogglePanels, TogglePanelsCommand_Executed));
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.ApplicationExit, ApplicationExitCommand_Executed));
+            // ApplicationOptions opens the backstage on its Options page (OptionsView).
+            CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.ApplicationOptions, (s, e) => { BackStageShowingPanel = BackStagePanel.Options; IsBackStageShowing = true; e.Handled = true; }));
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.Email, EmailCommand_Executed, EmailCommand_CanExecute));
 
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.LaunchExpressionBuilder, LaunchExpressionBuilderCommand_Executed, LaunchExpressionBuilderCommand_CanExecute));
