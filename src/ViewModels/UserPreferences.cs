@@ -1800,7 +1800,8 @@ namespace AutoMate.TaskBuilder.ViewModels
 					{
 						try
 						{
-							m_SoundPlayer = new SoundPlayer(m_CustomSoundFilePath);
+							// A relative path (the default Error.wav) is taken beside the program.
+							m_SoundPlayer = new SoundPlayer(Path.Combine(InfoManager.GetExePath(), m_CustomSoundFilePath));
 							// The file loads in the background, so setting the path from the UI
 							// thread does not block on reading the sound file.
 							m_SoundPlayer.LoadAsync();
