@@ -50,8 +50,8 @@ namespace ActiproSoftware.Windows.Controls.Docking.Serialization
         }
 
         /// <summary>
-        /// Opens and closes the site's tool windows as the saved layout says; windows the layout
-        /// does not name are left as they are.
+        /// Opens and closes the site's tool windows as the saved layout says (raising WindowsOpened
+        /// for every window it leaves open); windows the layout does not name are left as they are.
         /// </summary>
         /// <param name="layout">A layout written by <see cref="SaveToString"/>.</param>
         /// <param name="dockSite">The dock site.</param>
@@ -75,6 +75,11 @@ namespace ActiproSoftware.Windows.Controls.Docking.Serialization
                 if (window != null && isOpen.HasValue && window.IsOpen != isOpen.Value)
                 {
                     window.IsOpen = isOpen.Value;
+                }
+                else if (window != null && isOpen == true)
+                {
+                    // A window the layout restores open is reported opened as well.
+                    dockSite.OpenWindow(window);
                 }
             }
         }
