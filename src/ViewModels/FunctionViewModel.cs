@@ -1854,8 +1854,9 @@ namespace AutoMate.TaskBuilder.ViewModels
     #region Undo Redo
 
     /// <summary>
-    /// The flag is passed as UpdateSteps' isAdd. Add and Remove parse or drop the affected steps.
-    /// Move only refreshes the views and the hierarchy.
+    /// info is the change as first made: undoing an Add or redoing a Remove drops the affected
+    /// steps from the panels, the other two parse them back. Move only refreshes the views and
+    /// the hierarchy.
     /// </summary>
     private void UndoRedoManagerStepReset(NotifyCollectionChangedEventArgs info, bool isUndo)
     {
@@ -1868,7 +1869,7 @@ namespace AutoMate.TaskBuilder.ViewModels
           {
             updatedSteps.Add(item.Item as StepModelBase);
           }
-          UpdateSteps(updatedSteps, isUndo);
+          UpdateSteps(updatedSteps, !isUndo);
           break;
 
         case NotifyCollectionChangedAction.Remove:

@@ -36,11 +36,13 @@ namespace AutoMate.Constructs.Collections
 
         #region IRangedList
         /// <summary>
-        /// Inserts each entry's item at its index, in list order.
+        /// Inserts each entry's item at its index, lowest index first (each index is the item's
+        /// final place); the change announces the entries in that order.
         /// </summary>
         public void InsertMany(List<RangedListTransactionItem> items)
         {
             CheckReentrancy();
+            items = items.OrderBy(i => i.Index).ToList();
             foreach (RangedListTransactionItem item in items)
             {
                 Items.Insert(item.Index, (T)item.Item);
@@ -49,11 +51,13 @@ namespace AutoMate.Constructs.Collections
         }
 
         /// <summary>
-        /// Removes the item at each entry's index, in list order.
+        /// Removes the item at each entry's index, highest index first (each index is the item's
+        /// place before the removal); the change announces the entries in that order.
         /// </summary>
         public void RemoveMany(List<RangedListTransactionItem> items)
         {
             CheckReentrancy();
+            items = items.OrderByDescending(i => i.Index).ToList();
             foreach (RangedListTransactionItem item in items)
             {
                 Items.RemoveAt(item.Index);
@@ -63,8 +67,8 @@ namespace AutoMate.Constructs.Collections
 
         /// <summary>
         /// Moves the entries' items to newIndex. A converge move gathers the items, in list order,
-        /// into one block starting at newIndex; otherwise the block at newIndex is taken out and
-        /// each item is put back at its entry's index.
+        /// into one block inserted at newIndex; otherwise (the undo of a converge move to newIndex)
+        /// that block is taken out and each item is put back at its entry's index.
         /// </summary>
         public void MoveMany(List<RangedListTransactionItem> items, int newIndex, bool isConverge = true)
         {
@@ -91,15 +95,19 @@ namespace AutoMate.Constructs.Collections
             }
             else
             {
+                // The block a converge move to newIndex built starts below newIndex by the number
+                // of items that stood above it; each item goes back to its index, lowest first.
+                int blockIndex = newIndex - items.Count(i => i.Index < newIndex);
+                items = items.OrderBy(i => i.Index).ToList();
                 for (int i = 0; i < items.Count; i++)
                 {
-                    Items.RemoveAt(newIndex);
+                    Items.RemoveAt(blockIndex);
                 }
                 foreach (RangedListTransactionItem item in items)
                 {
                     Items.Insert(item.Index, (T)item.Item);
                 }
-                RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, (object)items, newIndex, newIndex));
+                RaiseBatch(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, (object)items, newIndex, blockIndex));
             }
         }
 

@@ -16,16 +16,19 @@ namespace AutoMate.Tasks
 
     /// <summary>
     /// The kind of a task variable, function parameter, return value or watched runtime value.
-    /// Several names are spellings that different parts of the program use for one kind.
+    /// Several names are spellings that different parts of the program use for one kind: the
+    /// last line gives each such spelling the value of the kind's other name (e.g. the step
+    /// panel sets VARIABLE where the variable view model reads Assigned).
     /// </summary>
     public enum AMVariableType
     {
-        NONE, None, Undefined, Unassigned, Assigned, Normal, VARIABLE, Variant, Text, String, string_type, input,
+        NONE, None, Undefined, Unassigned, Assigned, Normal, Variant, Text, String, string_type, input,
         Number, Integer, Boolean, Date, DateTime, Error,
-        ARRAY, Array, ArrayCell, ArrayStructure,
-        DATASET, DataSet, Dataset, DatasetCell, DatasetColumn, DatasetRow, Datasource, Table, TableColumn, CsvFile, Delimited,
-        STRUCT, STRUCTARRAY, Structure, StructureMember, NestedStructure, CloneStructure,
-        JSON, JsonObject, CFModel, ClipboardContent, MessageBox, MessageBoxResult
+        Array, ArrayCell, ArrayStructure,
+        Dataset, DatasetCell, DatasetColumn, DatasetRow, Datasource, Table, TableColumn, CsvFile, Delimited,
+        STRUCTARRAY, Structure, StructureMember, NestedStructure, CloneStructure,
+        JsonObject, CFModel, ClipboardContent, MessageBox, MessageBoxResult,
+        VARIABLE = Assigned, ARRAY = Array, DATASET = Dataset, DataSet = Dataset, STRUCT = Structure, JSON = JsonObject
     }
 
     /// <summary>

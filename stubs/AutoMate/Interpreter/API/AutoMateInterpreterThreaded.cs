@@ -622,13 +622,10 @@ namespace AutoMate.Interpreter.API
 
             switch (taskVariable.Type)
             {
-                case AMVariableType.ARRAY:
                 case AMVariableType.Array:
                     RuntimeVariable array = Declare(new VariablePropertiesOfTypeArray { Name = taskVariable.Name, Scope = AutoMateVariableScopeType.Global, VariableType = AutoMateVariableType.Text, Dims = new[] { taskVariable.XSize, taskVariable.YSize, taskVariable.ZSize } });
                     Raise(OnArrayCreated, new ArrayCreatedArgs { TaskUri = m_TaskUri, VariableProperties = array.Properties });
                     break;
-                case AMVariableType.DATASET:
-                case AMVariableType.DataSet:
                 case AMVariableType.Dataset:
                     RuntimeVariable dataset = DeclareDataset(taskVariable.Name, AutoMateVariableScopeType.Global, new List<string>());
                     Raise(OnDatasetCreated, new DatasetCreatedArgs { StepIndex = -1, TaskUri = m_TaskUri, VariableProperties = dataset.Properties });
