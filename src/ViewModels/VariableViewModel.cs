@@ -78,7 +78,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 						m_Name = asm.Aml.GetString(DatasetAttribute.ToString());
 					}
 					//VARIABLE AND CONSTANT
-					else if (AMType == AMVariableType.Assigned || AMType == AMVariableType.Unassigned)
+					else if (AMType == AMVariableType.Assigned || AMType == AMVariableType.Unassigned || AMType == AMVariableType.Array)
 					{
 						m_Name = ((ActivityStepModel)Step).Aml.GetString(CreateVariableParameter.NAME.ToString());
 					}

@@ -432,9 +432,21 @@ namespace AutoMate.TaskBuilder.ViewModels
 
             if (pathTask != null)
             {
-                // The chosen path is read into a local variable and nothing else is done with it
-                // here.
+                // The steps of the chosen task's main function are added at the selection, as a
+                // paste adds them.
                 string filename = pathTask.OriginalString;
+                AutoMate.Tasks.Task importedTask;
+                using (ITaskReader taskReader = TaskSerializer.DefaultReader)
+                {
+                    importedTask = taskReader.Read(filename);
+                }
+                List<StepModelBase> importedSteps = new List<StepModelBase>();
+                foreach (IStep step in importedTask.Functions[0].Steps)
+                {
+                    importedSteps.AddRange(step is IStepBlock ? StepModelBase.StepsFromIStepBlock(step) : new List<StepModelBase> { StepModelBase.FromIStep(step) });
+                }
+                FunctionViewModel function = m_SelectedTask.CurrentFunction;
+                function.AddSteps(importedSteps, function.FirstSelectedStepIndex < 0 ? function.Steps.Count : function.FirstSelectedStepIndex, false);
             }
 
             e.Handled = true;
