@@ -429,10 +429,10 @@ namespace AutoMate.TaskBuilder.Controls
                 }
 
                 List<StepViewModelBase> viewModelInsertion = new List<StepViewModelBase>();
+                List<StepModelBase> newSteps = new List<StepModelBase>();
 
                 // Every element must be an IConvertibleToStepModel, or the foreach cast throws.
-                // New steps are wrapped and pre-selected so they can share the MoveSteps path with
-                // existing ones.
+                // Existing steps are moved; new steps are pre-selected and inserted after the move.
                 foreach (IConvertibleToStepModel modelItem in (IEnumerable)draggedItem)
                 {
                     if (modelItem is StepViewModelBase)
@@ -443,7 +443,7 @@ namespace AutoMate.TaskBuilder.Controls
                     {
                         StepModelBase model = modelItem.ToStepModel();
                         model.IsSelected = true;
-                        viewModelInsertion.Add(new ActivityViewModel(Model, model));
+                        newSteps.Add(model);
                     }
                 }
 
@@ -451,6 +451,9 @@ namespace AutoMate.TaskBuilder.Controls
                 {
                     Model.MoveSteps(viewModelInsertion, insertionIndex);
                 }
+                // New steps are not in the list yet, so they are inserted; a move takes its items
+                // from their places in the list.
+                if (newSteps.Count > 0) Model.AddSteps(newSteps, insertionIndex, false);
             }
 
             // We've handled the event
