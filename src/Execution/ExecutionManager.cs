@@ -50,15 +50,12 @@ namespace AutoMate.TaskBuilder.Execution
 
 
             Status = ExecutionManagerStatus.Ready;
-            // The simulator side gets its simulator here, so a run started through it has one to
-            // attach to.
-            Simulator = new ExecutionSimulator();
             // Created disarmed. StopExecution and ResetTimeout arm it; DisposeTaskInterpreter and
             // StopTimerFired disarm it.
             m_StopTimer = new System.Threading.Timer(StopTimerFired, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
-            // Runs last so the delay is worked out from preferences before any run starts; with
-            // preferences loaded, the new simulator gets the speed as well.
+            // Runs last so the delay is worked out from preferences before any run starts;
+            // Simulator is still null here, so no speed is pushed to it yet.
             UpdateDelayValues();
         }
 

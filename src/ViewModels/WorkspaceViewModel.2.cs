@@ -22,6 +22,7 @@ using System.Windows.Threading;
 namespace AutoMate.TaskBuilder.ViewModels
 {
     public partial class WorkspaceViewModel
+        : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
         #region Private/Protected Fields
 

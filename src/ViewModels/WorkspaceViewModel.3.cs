@@ -29,7 +29,7 @@ using System.Xml.Linq;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel
+    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
 
         #region Events

@@ -14,7 +14,7 @@ using AutoMate.Utilities.v11;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel
+    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
 
         /// <summary>

@@ -28,7 +28,7 @@ using Microsoft.Win32;
 
 namespace AutoMate.TaskBuilder.ViewModels
 {
-    public partial class WorkspaceViewModel
+    public partial class WorkspaceViewModel : ViewModelBase, IActionUICallback, IActionUIEBCallback, AutoMate.ExpressionBuilder.IExpressionBuilderProvider
     {
 
         #region Commands

@@ -25,6 +25,7 @@ using AutoMate.ExpressionBuilder;
 namespace AutoMate.TaskBuilder.ViewModels
 {
     public partial class WorkspaceViewModel
+        : ViewModelBase, IActionUICallback, IActionUIEBCallback, IExpressionBuilderProvider
     {
         #region Private Fields
 
