@@ -229,18 +229,8 @@ namespace AutoMate.Importing
             {
                 foreach (IStep step in reader.Read(markup, null))
                 {
-                    SetParent(step, function);
                     function.Steps.Add(step);
                 }
-            }
-        }
-
-        private static void SetParent(IStep step, IStepBlock parent)
-        {
-            BaseStep baseStep = step as BaseStep;
-            if (baseStep != null && baseStep.Parent == null)
-            {
-                baseStep.Parent = parent;
             }
         }
     }

@@ -13,9 +13,6 @@ namespace AutoMate.Tasks
     /// </summary>
     public interface IStep
     {
-        /// <summary>The block (function, region or activity block) that holds the step.</summary>
-        IStepBlock Parent { get; }
-
         /// <summary>Extra indentation levels the user gave the step.</summary>
         int Indentation { get; set; }
 
@@ -43,23 +40,19 @@ namespace AutoMate.Tasks
     #region BaseStep
 
     /// <summary>
-    /// What every step has: its parent, indentation, disabled flag and version id. A new step
+    /// What every step has: indentation, disabled flag and version id. A new step
     /// gets a fresh version id.
     /// </summary>
     public abstract class BaseStep : IStep
     {
         /// <summary>
-        /// Creates a step inside <paramref name="parent"/> (null for a step not yet placed). The
+        /// Creates a step for <paramref name="parent"/> (null for a step not yet placed). The
         /// step is not added to the parent's steps; the caller does that.
         /// </summary>
         protected BaseStep(IStepBlock parent)
         {
-            Parent = parent;
             VersionId = Guid.NewGuid().ToString();
         }
-
-        /// <inheritdoc/>
-        public IStepBlock Parent { get; internal set; }
 
         /// <inheritdoc/>
         public int Indentation { get; set; }
@@ -101,12 +94,6 @@ namespace AutoMate.Tasks
         public override string Aml
         {
             get { return m_Aml; }
-        }
-
-        /// <summary>The element name of the markup (e.g. AMLOOP), or empty.</summary>
-        public string TagName
-        {
-            get { return AmlScanner.GetTagName(m_Aml); }
         }
 
         private void ReadMarkupAttributes()

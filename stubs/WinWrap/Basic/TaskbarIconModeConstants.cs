@@ -1,4 +1,4 @@
-// Stand-in for the taskbar icon modes of the WinWrap Basic script editor library
+// Stand-in for the taskbar icon modes of the script editor library
 // (WinWrap.Basic.TaskbarIconModeConstants).
 namespace WinWrap.Basic
 {

@@ -1,4 +1,4 @@
-// Stand-in for the document reference of the Actipro shared library
+// Stand-in for the document reference of the shared controls library
 // (ActiproSoftware.Windows.DocumentManagement.DocumentReference): a recent documents entry for a
 // location.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the document reference interface of the Actipro shared library
+// Stand-in for the document reference interface of the shared controls library
 // (ActiproSoftware.Windows.DocumentManagement.IDocumentReference): one entry of a recent
 // documents list.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the recent documents manager of the Actipro shared library
+// Stand-in for the recent documents manager of the shared controls library
 // (ActiproSoftware.Windows.DocumentManagement.RecentDocumentManager), built on a plain WPF
 // ItemsControl: it holds the recent documents list, writes it to an XML string and reads it back,
 // and shows it (pinned first, then most recently opened) as buttons that run

@@ -1,4 +1,4 @@
-// Stand-in for the theme manager of the Actipro shared library
+// Stand-in for the theme manager of the shared controls library
 // (ActiproSoftware.Windows.Themes.ThemeManager): it records the theme the application chooses and
 // whether native (system) themes apply; the plain WPF controls of these stand-ins use the system
 // theme in any case.

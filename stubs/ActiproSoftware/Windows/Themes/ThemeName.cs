@@ -1,4 +1,4 @@
-// Stand-in for the theme names of the Actipro shared library (ActiproSoftware.Windows.Themes.ThemeName).
+// Stand-in for the theme names of the shared controls library (ActiproSoftware.Windows.Themes.ThemeName).
 namespace ActiproSoftware.Windows.Themes
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the editor menu item of the WinWrap Basic script editor library
+// Stand-in for the editor menu item of the script editor library
 // (WinWrap.Basic.Classic.BasicIdeToolStripMenuItem): a top-level Windows Forms menu that
 // BasicScriptEditor.MergeMenuStrip adds to a host's menu strip.
 using System.Windows.Forms;

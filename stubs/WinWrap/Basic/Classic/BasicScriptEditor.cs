@@ -1,4 +1,4 @@
-// Stand-in for the script editor control of the WinWrap Basic library
+// Stand-in for the script editor control of the script editor library
 // (WinWrap.Basic.Classic.BasicScriptEditor), built on a Windows Forms TextBox: a plain-text editor
 // for BASIC scripts (Code) with fixed-width text, tabs, and the editor's menus (File, Edit,
 // Search, View, Format, Insert, Help) that MergeMenuStrip adds to a host's menu strip. It

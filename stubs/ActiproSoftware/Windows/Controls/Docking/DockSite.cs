@@ -1,4 +1,4 @@
-// Stand-in for the dock site of the Actipro docking library
+// Stand-in for the dock site of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.DockSite), built on a plain WPF ContentControl. Its
 // Content is any layout (e.g. a Grid) holding ToolWindowContainers of ToolWindows and one
 // Workspace; the Workspace shows the DocumentWindows as tabs. A DocumentWindow is generated for
@@ -129,18 +129,6 @@ namespace ActiproSoftware.Windows.Controls.Docking
             {
                 this.FindWindows(this);
                 return new ReadOnlyCollection<ToolWindow>(m_ToolWindows.ToList());
-            }
-        }
-
-        /// <summary>
-        /// Gets the document windows of the site, open or closed.
-        /// </summary>
-        public ReadOnlyCollection<DocumentWindow> DocumentWindows
-        {
-            get
-            {
-                this.FindWindows(this);
-                return new ReadOnlyCollection<DocumentWindow>(m_DocumentWindows.ToList());
             }
         }
 

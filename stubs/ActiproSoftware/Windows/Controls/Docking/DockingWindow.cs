@@ -1,4 +1,4 @@
-// Stand-in for the docking window base class of the Actipro docking library
+// Stand-in for the docking window base class of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.DockingWindow), built on a plain WPF TabItem: a
 // window is a tab (in a ToolWindowContainer or in the Workspace's document tabs) whose header
 // shows its Title and a close button. Opening, closing and activating go through its DockSite,
@@ -135,14 +135,6 @@ namespace ActiproSoftware.Windows.Controls.Docking
                     }
                 }), System.Windows.Threading.DispatcherPriority.Input);
             }
-        }
-
-        /// <summary>
-        /// Opens the window if needed and brings it to the front, moving focus into it.
-        /// </summary>
-        public void Activate()
-        {
-            this.Activate(true);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the single-window event data of the Actipro docking library
+// Stand-in for the single-window event data of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.DockingWindowEventArgs).
 using System;
 

@@ -1,4 +1,4 @@
-// Stand-in for the multi-window event data of the Actipro docking library
+// Stand-in for the multi-window event data of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.DockingWindowsEventArgs): the windows being opened or
 // closed, and, for WindowsClosing, whether the close is cancelled.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the tool window of the Actipro docking library
+// Stand-in for the tool window of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.ToolWindow): a DockingWindow shown as a tab of a
 // ToolWindowContainer, which can also float in a small window of its own.
 using System;
@@ -16,18 +16,6 @@ namespace ActiproSoftware.Windows.Controls.Docking
 
         private Window m_FloatWindow;
         private bool m_IsDocking;
-
-        #endregion
-
-        #region Properties
-
-        /// <summary>
-        /// Gets whether the window currently floats in a window of its own.
-        /// </summary>
-        public bool IsFloating
-        {
-            get { return m_FloatWindow != null; }
-        }
 
         #endregion
 

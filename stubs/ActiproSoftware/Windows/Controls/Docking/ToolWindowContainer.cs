@@ -1,4 +1,4 @@
-// Stand-in for the tool window container of the Actipro docking library
+// Stand-in for the tool window container of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.ToolWindowContainer): a plain WPF TabControl whose
 // tabs are ToolWindows. It shows the first open window when the shown one closes, and hides
 // itself while none of its windows is open.

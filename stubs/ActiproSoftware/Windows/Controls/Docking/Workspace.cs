@@ -1,4 +1,4 @@
-// Stand-in for the document area of the Actipro docking library
+// Stand-in for the document area of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.Workspace): a plain WPF ContentControl, placed inside
 // a DockSite, that shows the site's open DocumentWindows as tabs. Declare it empty; it builds
 // its own tab control.

@@ -1,4 +1,4 @@
-// Stand-in for the ribbon of the Actipro ribbon library
+// Stand-in for the ribbon of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Ribbon), built on a plain WPF TabControl: each tab
 // (a TabItem) holds ribbon Groups of Buttons and SplitButtons. RibbonCommands name this type as
 // their owner.

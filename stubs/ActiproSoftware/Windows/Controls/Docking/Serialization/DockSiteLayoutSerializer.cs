@@ -1,4 +1,4 @@
-// Stand-in for the layout serializer of the Actipro docking library
+// Stand-in for the layout serializer of the docking library
 // (ActiproSoftware.Windows.Controls.Docking.Serialization.DockSiteLayoutSerializer): it writes
 // which tool windows of a DockSite are open as a small XML document and reads it back, opening
 // and closing the windows to match.

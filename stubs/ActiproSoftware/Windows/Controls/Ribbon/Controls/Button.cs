@@ -1,4 +1,4 @@
-// Stand-in for the ribbon button of the Actipro ribbon library
+// Stand-in for the ribbon button of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.Button), built on a plain WPF Button. Unless
 // its Content is set, it shows an image and a caption: its own Label and ImageSourceSmall /
 // ImageSourceLarge, or else those of its Command (a RibbonCommand, or a command registered with

@@ -1,4 +1,4 @@
-// Stand-in for the ribbon group of the Actipro ribbon library
+// Stand-in for the ribbon group of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.Group), built on a plain WPF
 // HeaderedItemsControl: its items laid out in a row above its Label.
 using System.Windows;

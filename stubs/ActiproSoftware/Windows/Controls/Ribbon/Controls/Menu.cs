@@ -1,4 +1,4 @@
-// Stand-in for the ribbon menu of the Actipro ribbon library
+// Stand-in for the ribbon menu of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.Menu), built on a plain WPF ItemsControl: a
 // vertical list of ribbon buttons and separators, e.g. inside a context menu or drop-down.
 using System.Windows.Controls;

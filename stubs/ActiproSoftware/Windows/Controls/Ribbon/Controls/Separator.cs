@@ -1,4 +1,4 @@
-// Stand-in for the ribbon separator of the Actipro ribbon library
+// Stand-in for the ribbon separator of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.Separator), built on a plain WPF Separator.
 namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
 {

@@ -1,4 +1,4 @@
-// Stand-in for the ribbon split button of the Actipro ribbon library
+// Stand-in for the ribbon split button of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.SplitButton): a ribbon Button whose main part
 // runs its command and whose arrow part opens a drop-down menu of its Items.
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for the ribbon command of the Actipro ribbon library
+// Stand-in for the ribbon command of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Input.RibbonCommand): a WPF RoutedUICommand that also
 // carries the caption, large and small images shown by ribbon controls, and a free Tag. Its
 // InputGestures raise the handlers of CommandBindings for it, as for any routed command.

@@ -1,4 +1,4 @@
-// Stand-in for the command UI registry of the Actipro ribbon library
+// Stand-in for the command UI registry of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Input.RibbonCommandUIManager): it attaches a caption and
 // images to commands that are not RibbonCommands (e.g. WPF's ApplicationCommands), which ribbon
 // buttons then show.

@@ -1,4 +1,4 @@
-// Stand-in for the command UI provider of the Actipro ribbon library
+// Stand-in for the command UI provider of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Input.RibbonCommandUIProvider): the label and the
 // large and small images that ribbon controls show for a command.
 using System;
