@@ -199,14 +199,6 @@ namespace AutoMate.Plugins
         }
 
         /// <summary>
-        /// Sets a number parameter.
-        /// </summary>
-        public void Set(string name, int value)
-        {
-            Set(name, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        /// <summary>
         /// The names of the attribute parameters, in markup order.
         /// </summary>
         public string[] GetParameterNames()

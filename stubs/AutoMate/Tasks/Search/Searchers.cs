@@ -46,10 +46,6 @@ namespace AutoMate.Tasks.Search
         /// </summary>
         void SwitchDirection();
 
-        /// <summary>
-        /// Forgets the text and the position.
-        /// </summary>
-        void Reset();
     }
 
     #endregion
@@ -198,7 +194,9 @@ namespace AutoMate.Tasks.Search
             }
         }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Forgets the text and the position.
+        /// </summary>
         public void Reset()
         {
             m_Text = string.Empty;

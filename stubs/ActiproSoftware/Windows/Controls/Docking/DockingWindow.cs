@@ -138,14 +138,6 @@ namespace ActiproSoftware.Windows.Controls.Docking
         }
 
         /// <summary>
-        /// Opens the window.
-        /// </summary>
-        public void Open()
-        {
-            this.IsOpen = true;
-        }
-
-        /// <summary>
         /// Closes the window; handlers of the site's WindowsClosing event may cancel it.
         /// </summary>
         public void Close()

@@ -4,7 +4,6 @@
 // InputGestures raise the handlers of CommandBindings for it, as for any routed command.
 using System;
 using System.Windows.Input;
-using System.Windows.Media;
 
 namespace ActiproSoftware.Windows.Controls.Ribbon.Input
 {
@@ -53,35 +52,6 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Input
         #endregion
 
         #region Properties
-
-        /// <summary>
-        /// Gets or sets the caption.
-        /// </summary>
-        public string Label
-        {
-            get { return this.UIProvider.Label; }
-            set
-            {
-                this.UIProvider.Label = value;
-                this.Text = value ?? string.Empty;
-            }
-        }
-
-        /// <summary>
-        /// Gets the large image, or null.
-        /// </summary>
-        public ImageSource ImageSourceLarge
-        {
-            get { return this.UIProvider.ImageSourceLarge; }
-        }
-
-        /// <summary>
-        /// Gets the small image, or null.
-        /// </summary>
-        public ImageSource ImageSourceSmall
-        {
-            get { return this.UIProvider.ImageSourceSmall; }
-        }
 
         /// <summary>
         /// Gets or sets any object the application attaches to the command.
