@@ -56,12 +56,6 @@ namespace AutoMate.Importing
         public static string LastPasswordUsed { get; private set; }
 
         /// <summary>
-        /// Asks the user for the password of an encrypted task (null when cancelled). When not
-        /// set, a small password window asks.
-        /// </summary>
-        public static Func<string> PasswordPrompt { get; set; }
-
-        /// <summary>
         /// Converts the task file at <paramref name="inputPath"/> into the current format at
         /// <paramref name="outputPath"/>. A file already in the current format is copied there
         /// unchanged and reported as converted (the caller compares the two files to see whether
@@ -152,8 +146,7 @@ namespace AutoMate.Importing
         /// </summary>
         private static AML3ConversionResult AskPassword(string inputPath)
         {
-            Func<string> prompt = PasswordPrompt ?? PasswordPromptWindow.Ask;
-            string password = prompt();
+            string password = PasswordPromptWindow.Ask();
             if (password == null)
             {
                 return AML3ConversionResult.Cancelled;

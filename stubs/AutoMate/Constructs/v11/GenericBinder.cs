@@ -11,17 +11,13 @@ namespace AutoMate.Constructs.v11
     /// </summary>
     public class GenericBinder : IDataBinder
     {
-        #region Data
-        private AmlParam m_Aml;
-        #endregion
-
         #region IDataBinder
         /// <summary>
-        /// Binds the step's parameter markup.
+        /// Binds the step's parameter markup; a generic binding keeps the parameters as they are,
+        /// so there is nothing to hold.
         /// </summary>
         public void Load(AmlParam aml, IGuiContext context)
         {
-            m_Aml = aml;
         }
 
         /// <summary>
