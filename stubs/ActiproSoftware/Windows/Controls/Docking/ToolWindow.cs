@@ -54,6 +54,9 @@ namespace ActiproSoftware.Windows.Controls.Docking
                 if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded)
                 {
                     m_FloatWindow.Owner = Application.Current.MainWindow;
+                    // The content's routed commands reach the main window's (the workspace's)
+                    // bindings from the floating window too.
+                    m_FloatWindow.CommandBindings.AddRange(Application.Current.MainWindow.CommandBindings);
                 }
                 m_FloatWindow.Closing += this.FloatWindow_Closing;
                 this.UpdateVisibility();
