@@ -1,5 +1,6 @@
 // Stand-in for the help opener of the AutoMate.Utilities.v11 library: it opens a topic of the
-// program's compiled help file (TORREVAN.chm beside the program) by topic number.
+// program's compiled help file (TORREVAN.chm beside the program) by topic number, or without that
+// file the help page of the Docs folder with the topic number as its fragment.
 
 using System.Diagnostics;
 using System.IO;
@@ -17,6 +18,11 @@ namespace AutoMate.Utilities.v11
         /// The help file beside the program.
         /// </summary>
         private const string c_HelpFileName = "TORREVAN.chm";
+
+        /// <summary>
+        /// The help page of the Docs folder beside the program, opened when there is no help file.
+        /// </summary>
+        private const string c_HelpPageName = "Help.html";
         #endregion
 
         #region Methods
@@ -31,7 +37,7 @@ namespace AutoMate.Utilities.v11
 
         /// <summary>
         /// Opens the help topic with the given number; 0 opens the help file's contents. Without a
-        /// help file nothing opens (the trace says so).
+        /// help file the help page opens through the shell, at "#" and the topic number.
         /// </summary>
         /// <param name="topicId">The topic number.</param>
         public static void OpenTopic(int topicId)
@@ -39,7 +45,7 @@ namespace AutoMate.Utilities.v11
             string helpFile = Path.Combine(InfoManager.GetExePath(), c_HelpFileName);
             if (!File.Exists(helpFile))
             {
-                Trace.TraceWarning("Help topic {0} not opened: no help file at {1}.", topicId, helpFile);
+                Process.Start(new ProcessStartInfo(InfoManager.GetDocumentationPage(c_HelpPageName) + "#" + topicId) { UseShellExecute = true });
                 return;
             }
 

@@ -129,9 +129,10 @@ namespace AutoMate.Utilities.v11
         }
 
         /// <summary>
-        /// Gets the file address of a page in the Docs folder beside the program.
+        /// Gets the file address of a page in the Docs folder beside the program (the help
+        /// stand-in opens its help page through it too).
         /// </summary>
-        private static string GetDocumentationPage(string pageName)
+        internal static string GetDocumentationPage(string pageName)
         {
             return new Uri(Path.Combine(GetExePath(), "Docs", pageName)).AbsoluteUri;
         }
