@@ -148,7 +148,9 @@ namespace AutoMate.TaskBuilder.ViewModels
 
         protected override void RemoveAllCommandExecuted(object parameter)
         {
-            Items.Clear();
+            // Removed one by one, so TaskViewModel sees each removal and takes the variable out of
+            // the current function's Variables panel (a Clear would raise only a Reset).
+            Items.RemoveRange(Items);
             SelectedItem = null;
             RaiseTaskVariablesChanged();
         }

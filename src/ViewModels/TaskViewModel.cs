@@ -74,6 +74,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 			m_TaskVariableCollection.TaskVariablesChanged += TaskVariableCollection_TaskVariablesChanged;
 			m_TaskVariableCollection.Items.CollectionChanged += TaskVariableCollection_CollectionChanged;
+			m_TaskVariableCollection.ShowItemProperties += TaskVariableCollection_ShowItemProperties;
 			m_TaskVariableCollection.SetHelpTopic(HelpTopics.EditTaskVariables);
 			m_TaskVariableCollection.ApplySortOrder();
 
@@ -523,6 +524,16 @@ namespace AutoMate.TaskBuilder.ViewModels
 		{
 			ResetTaskVariables();
 			HasUnsavedChanges = true;
+		}
+
+		/// <summary>
+		/// A task variable has no step (the step passed is null): its properties are the editor
+		/// that a double-click opens, as the Variables panel opens it for a task variable.
+		/// </summary>
+		void TaskVariableCollection_ShowItemProperties(StepModelBase step)
+		{
+			if (m_TaskVariableCollection.DoubleClickedItemCommand.CanExecute(null))
+				m_TaskVariableCollection.DoubleClickedItemCommand.Execute(null);
 		}
 
 		public void AddAttachment(object param)
@@ -2237,6 +2248,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 			m_TaskVariableCollection.TaskVariablesChanged -= TaskVariableCollection_TaskVariablesChanged;
 			m_TaskVariableCollection.Items.CollectionChanged -= TaskVariableCollection_CollectionChanged;
+			m_TaskVariableCollection.ShowItemProperties -= TaskVariableCollection_ShowItemProperties;
 
 			m_AttachmentCollection.AddItem -= AddAttachment;
 			m_AttachmentCollection.JumpToItem -= EditAttachment;
