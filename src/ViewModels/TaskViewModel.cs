@@ -1693,6 +1693,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 				}
 			}
 
+			function.IsNameInvalid = false;
 			return true;
 		}
 
