@@ -102,9 +102,12 @@ namespace AutoMate.TaskBuilder.ViewModels
                     // Command was not null, the user right clicked a folder and
                     // chose "Clear folder's contents"
                     command.Children.Clear();
-                    // The whole dictionary for the folder's type is cleared, not just the entries
-                    // under this folder.
-                    Preferences.MyActionItems[command.MyActionType].Clear();
+                    // A user folder keeps its entries in its own Items; a root's entries are the
+                    // whole list of its type.
+                    if (command.Item is TORREVANConstructs.MyActionFolder)
+                        ((TORREVANConstructs.MyActionFolder)command.Item).Items.Clear();
+                    else
+                        Preferences.MyActionItems[command.MyActionType].Clear();
                 }
 
                 // Persist user preferences 
