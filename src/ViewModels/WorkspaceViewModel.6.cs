@@ -435,18 +435,62 @@ namespace AutoMate.TaskBuilder.ViewModels
                 // The steps of the chosen task's main function are added at the selection, as a
                 // paste adds them.
                 string filename = pathTask.OriginalString;
-                AutoMate.Tasks.Task importedTask;
-                using (ITaskReader taskReader = TaskSerializer.DefaultReader)
+                AutoMate.Tasks.Task importedTask = null;
+                // As TaskViewModel.Open does: an encrypted task is decrypted with the password
+                // asked for (none given imports nothing), a wrong password is reported, and a file
+                // that is not a task ends in Open's message.
+                string title = AutoMate.Resources.TaskBuilder.R.ErrorTaskConversionTitle;
+                string message = null;
+                try
                 {
-                    importedTask = taskReader.Read(filename);
+                    using (ITaskReader taskReader = TaskSerializer.DefaultReader)
+                    {
+                        importedTask = taskReader.Read(filename);
+                        if (importedTask.AMLIsEncrypted)
+                        {
+                            string password = CustomDialogHelper.GetEncryptedTaskPassword();
+                            if (password != null)
+                            {
+                                taskReader.DecryptAML(importedTask, password, App.Instance);
+                            }
+                            else
+                            {
+                                importedTask = null;
+                            }
+                        }
+                    }
                 }
-                List<StepModelBase> importedSteps = new List<StepModelBase>();
-                foreach (IStep step in importedTask.Functions[0].Steps)
+                catch (TaskSerializerBadPasswordException)
                 {
-                    importedSteps.AddRange(step is IStepBlock ? StepModelBase.StepsFromIStepBlock(step) : new List<StepModelBase> { StepModelBase.FromIStep(step) });
+                    message = AutoMate.Resources.TaskBuilder.R.CommonIncorrectPasswordMessage;
                 }
-                FunctionViewModel function = m_SelectedTask.CurrentFunction;
-                function.AddSteps(importedSteps, function.FirstSelectedStepIndex < 0 ? function.Steps.Count : function.FirstSelectedStepIndex, false);
+                catch (Exception)
+                {
+                    title = AutoMate.Resources.TaskBuilder.R.ErrorTaskOpenTitle;
+                    message = "Conversion of task file failed";
+                }
+
+                if (message != null)
+                {
+                    MessageBoxHelper.ShowMessageBox(message, title, MessageBoxHelperButton.OK, MessageBoxHelperImage.Exclamation);
+                }
+                else if (importedTask != null)
+                {
+                    List<StepModelBase> importedSteps = new List<StepModelBase>();
+                    foreach (IStep step in importedTask.Functions[0].Steps)
+                    {
+                        if (step is IStepBlock)
+                        {
+                            importedSteps.AddRange(StepModelBase.StepsFromIStepBlock(step));
+                        }
+                        else
+                        {
+                            importedSteps.Add(StepModelBase.FromIStep(step));
+                        }
+                    }
+                    FunctionViewModel function = m_SelectedTask.CurrentFunction;
+                    function.AddSteps(importedSteps, function.FirstSelectedStepIndex < 0 ? function.Steps.Count : function.FirstSelectedStepIndex, false);
+                }
             }
 
             e.Handled = true;
