@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
+using AutoMate.Plugins.UI.WPF.Dialogs;
 using AutoMate.Tasks;
 using AutoMate.Tasks.Serializers;
 
@@ -146,7 +147,8 @@ namespace AutoMate.Importing
         /// </summary>
         private static AML3ConversionResult AskPassword(string inputPath)
         {
-            string password = PasswordPromptWindow.Ask();
+            PasswordDialog dialog = new PasswordDialog();
+            string password = dialog.ShowDialog() == true ? dialog.Password : null;
             if (password == null)
             {
                 return AML3ConversionResult.Cancelled;
