@@ -105,14 +105,13 @@ namespace AutoMate.TaskBuilder.Execution
             get
             {
                 ExecutionManagerStatus status = ExecutionManagerStatus.Idle;
-                // With no interpreter, the simulator side's status is reported; its Ready reads
-                // as Idle.
-                if (null == TaskInterpreter && m_SimulatorStatus != ExecutionManagerStatus.Ready)
+                // With no interpreter, the simulator side's status is reported.
+                if (null == TaskInterpreter)
                     status = m_SimulatorStatus;
                 if (null != TaskInterpreter)
                 {
-                    // Initialized and Starting report as Running. Any unlisted state, and a
-                    // missing interpreter, report Idle.
+                    // Initialized and Starting report as Running. Any unlisted state reports
+                    // Idle.
                     switch (TaskInterpreter.State)
                     {
                         case TaskInterpreterState.Completed:
@@ -329,8 +328,8 @@ namespace AutoMate.TaskBuilder.Execution
                 Status = ExecutionManagerStatus.Stopped;
             }
 
-            // No interpreter, or a finished run, leaves nothing to stop, so repeated calls do
-            // nothing.
+            // The simulator side is handled above; a finished run leaves the interpreter nothing
+            // to stop, so repeated calls do nothing.
             if (null == TaskInterpreter)
                 return;
             if (TaskInterpreter.HasCompleted)

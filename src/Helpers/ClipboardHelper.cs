@@ -282,7 +282,7 @@ namespace AutoMate.TaskBuilder.Helpers
         public static List<StepModelBase> GetStepsFromString(string text)
         {
             var steps = new List<StepModelBase>();
-            var tempSteps = new List<IStep>();
+            var tempSteps = new List<Tasks.IStep>();
 
             using (ITaskReader taskReader = TaskSerializer.DefaultReader)
             {

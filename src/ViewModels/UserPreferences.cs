@@ -2728,10 +2728,9 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 		/// <summary>
 		/// Gets or sets whether the debugger's simulator shows a popup for each sub-task it runs.
-		/// Off by default.
+		/// Off by default. No options page changes it, so it is not written to the file.
 		/// </summary>
-		[DataMember]
-		[XmlAttribute]
+		[XmlIgnore]
 		public bool DisplaySubTaskPopups
 		{
 			get

@@ -77,7 +77,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 						// defaults to RESULTDATASET.
 						m_Name = asm.Aml.GetString(DatasetAttribute.ToString());
 					}
-					//VARIABLE AND CONSTANT
+					//VARIABLE, CONSTANT AND ARRAY
 					else if (AMType == AMVariableType.Assigned || AMType == AMVariableType.Unassigned || AMType == AMVariableType.Array)
 					{
 						m_Name = ((ActivityStepModel)Step).Aml.GetString(CreateVariableParameter.NAME.ToString());

@@ -169,7 +169,7 @@ namespace AutoMate.TaskBuilder.ViewModels
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.TogglePanels, TogglePanelsCommand_Executed));
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.ApplicationExit, ApplicationExitCommand_Executed));
             // ApplicationOptions opens the backstage on its Options page (OptionsView).
-            CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.ApplicationOptions, (s, e) => { BackStageShowingPanel = BackStagePanel.Options; IsBackStageShowing = true; e.Handled = true; }));
+            CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.ApplicationOptions, ApplicationOptionsCommand_Executed));
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.Email, EmailCommand_Executed, EmailCommand_CanExecute));
 
             CommandBindings.Add(new CommandBinding(TaskBuilderRoutedCommands.LaunchExpressionBuilder, LaunchExpressionBuilderCommand_Executed, LaunchExpressionBuilderCommand_CanExecute));
@@ -265,6 +265,20 @@ namespace AutoMate.TaskBuilder.ViewModels
             // panel scroll handler runs on every tick for the workspace's lifetime.
             // DispatcherTimer ticks on the UI thread.
             m_OutputPanelScrollTimer.Start();
+        }
+
+        #endregion
+
+        #region Command Handlers
+
+        private void ApplicationOptionsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Handled) return;
+
+            BackStageShowingPanel = BackStagePanel.Options;
+            IsBackStageShowing = true;
+
+            e.Handled = true;
         }
 
         #endregion

@@ -41,8 +41,8 @@ namespace AutoMate.TaskBuilder.Views
         }
 
         /// <summary>
-        /// This overload hooks Closing in code, so the expression builder's view model is cleaned
-        /// up whenever this window closes.
+        /// This overload hosts the expression builder; on Closing, Window_Closing cleans up its
+        /// view model whenever this window closes.
         /// </summary>
         public PresentationWindow(AutoMate.ExpressionBuilder.PresentationBase usercontrol)
         {
