@@ -1,6 +1,7 @@
 // Stand-in for the task document model of the AutoMate.Tasks library: a key combination such as
 // "Ctrl + Alt + F5" that starts, pauses, steps or stops a task run.
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace AutoMate.Tasks
@@ -35,11 +36,30 @@ namespace AutoMate.Tasks
 
         #endregion
 
+        #region Fields
+
+        /// <summary>
+        /// The key names that the options' hot key fields (HotkeyTextbox) write where they are not
+        /// Keys names ("Num 0" to "Num 9" are read as NumPad0 to NumPad9).
+        /// </summary>
+        private static readonly Dictionary<string, Keys> s_KeyNames = new Dictionary<string, Keys>(StringComparer.OrdinalIgnoreCase)
+        {
+            { ",", Keys.Oemcomma }, { ".", Keys.OemPeriod }, { "/", Keys.OemQuestion }, { ";", Keys.OemSemicolon },
+            { "'", Keys.OemQuotes }, { "[", Keys.OemOpenBrackets }, { "]", Keys.OemCloseBrackets }, { "\\", Keys.OemPipe },
+            { "`", Keys.Oemtilde }, { "-", Keys.OemMinus }, { "=", Keys.Oemplus }, { "Num /", Keys.Divide },
+            { "Num *", Keys.Multiply }, { "Num -", Keys.Subtract }, { "Num Del", Keys.Decimal }, { "Page Down", Keys.Next },
+            { "Page Up", Keys.Prior }, { "Esc", Keys.Escape }, { "Backspace", Keys.Back }, { "Num Lock", Keys.NumLock },
+            { "Scroll Lock", Keys.Scroll }, { "Caps Lock", Keys.Capital }
+        };
+
+        #endregion
+
         #region Methods
 
         /// <summary>
         /// Reads a combination written as parts joined by '+', in any case and with any spaces,
-        /// e.g. "Ctrl + Alt + F5" or "shift+a". Unknown text gives an empty hot key.
+        /// e.g. "Ctrl + Alt + F5" or "shift+a", with the key names the options' hot key fields
+        /// write (e.g. "Ctrl + Page Down", "Alt + Num +"). Unknown text gives an empty hot key.
         /// </summary>
         public static HotKey ParseHotKey(string text)
         {
@@ -47,6 +67,13 @@ namespace AutoMate.Tasks
             if (string.IsNullOrWhiteSpace(text))
             {
                 return hotKey;
+            }
+            // "Num +" holds the separator itself, so it is taken off before the split.
+            text = text.TrimEnd();
+            if (text.EndsWith("Num +", StringComparison.OrdinalIgnoreCase))
+            {
+                hotKey.Key = Keys.Add;
+                text = text.Substring(0, text.Length - "Num +".Length);
             }
             foreach (string rawPart in text.Split('+'))
             {
@@ -77,7 +104,11 @@ namespace AutoMate.Tasks
                         {
                             part = "D" + part;
                         }
-                        if (Enum.TryParse(part, true, out key))
+                        else if (part.Length == 5 && part.StartsWith("Num ", StringComparison.OrdinalIgnoreCase) && char.IsDigit(part[4]))
+                        {
+                            part = "NumPad" + part[4];
+                        }
+                        if (s_KeyNames.TryGetValue(part, out key) || Enum.TryParse(part, true, out key))
                         {
                             hotKey.Key = key;
                         }
