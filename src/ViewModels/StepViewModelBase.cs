@@ -217,6 +217,14 @@ namespace AutoMate.TaskBuilder.ViewModels
         }
 
         /// <summary>
+        /// Gets the 1-based number of this StepModel in its function, as the status bar and Go to step count.
+        /// </summary>
+        public int StepNumber
+        {
+            get { return StepIndex + 1; }
+        }
+
+        /// <summary>
         /// Gets or sets whether this StepModel should indicate it's being pushed from the StepModel above it (drag-and-drop).
         /// </summary>
         public bool IsRepelledFromBottom
