@@ -1,6 +1,6 @@
 // Stand-in for the core Label action of the action plug-in host
 // (AutoMate.Plugins.Core.Activities.Label): a named place in a task that steps can jump to.
-// Markup: <AMLABEL NAME="start" />.
+// Markup: <AMLABEL LABELNAME="start" />.
 
 using System.Text;
 using AutoMate.PluginsFactory.UI;
@@ -34,14 +34,14 @@ namespace AutoMate.Plugins.Core.Activities.Label
         /// </summary>
         public LabelActivity() : base("label", "Label")
         {
-            AddParameter("NAME", "Label1");
+            AddParameter("LABELNAME", "Label1");
             AddKeywords("goto", "jump", "bookmark");
         }
 
         /// <inheritdoc />
         protected override void Describe(AmlParam aml, StringBuilder builder)
         {
-            builder.AppendFormat("Label \"{0}\"", Value(aml, "NAME"));
+            builder.AppendFormat("Label \"{0}\"", Value(aml, "LABELNAME"));
         }
     }
 }
