@@ -33,7 +33,8 @@ namespace AutoMate.VariableEngine
     public class VariablePropertiesOfTypeArray : VariableProperties
     {
         /// <summary>
-        /// Gets or sets the size of each dimension, first dimension first.
+        /// Gets or sets the size of each dimension, first dimension first, after a leading 0 for
+        /// each unused one.
         /// </summary>
         public IList<int> Dims { get; set; } = new List<int>();
     }

@@ -590,7 +590,7 @@ namespace AutoMate.Interpreter.API
             }
             else if (isCreate && tag == "AMARRAY" && !string.IsNullOrEmpty(GetAttribute(markup, "NAME")))
             {
-                int[] dims = new[] { ParseInt(GetAttribute(markup, "ROWS")), ParseInt(GetAttribute(markup, "COLUMNS")), ParseInt(GetAttribute(markup, "DEPTH")) };
+                int[] dims = ReportedDims(ParseInt(GetAttribute(markup, "ROWS")), ParseInt(GetAttribute(markup, "COLUMNS")), ParseInt(GetAttribute(markup, "DEPTH")));
                 RuntimeVariable variable = Declare(new VariablePropertiesOfTypeArray { Name = GetAttribute(markup, "NAME"), Scope = AutoMateVariableScopeType.Local, VariableType = AutoMateVariableType.Text, Dims = dims });
                 Raise(OnArrayCreated, new ArrayCreatedArgs { TaskUri = m_TaskUri, VariableProperties = variable.Properties });
                 WriteOutput(functionName, stepIndex, string.Format("Array '{0}' created.", variable.Properties.Name));
@@ -623,7 +623,7 @@ namespace AutoMate.Interpreter.API
             switch (taskVariable.Type)
             {
                 case AMVariableType.Array:
-                    RuntimeVariable array = Declare(new VariablePropertiesOfTypeArray { Name = taskVariable.Name, Scope = AutoMateVariableScopeType.Global, VariableType = AutoMateVariableType.Text, Dims = new[] { taskVariable.XSize, taskVariable.YSize, taskVariable.ZSize } });
+                    RuntimeVariable array = Declare(new VariablePropertiesOfTypeArray { Name = taskVariable.Name, Scope = AutoMateVariableScopeType.Global, VariableType = AutoMateVariableType.Text, Dims = ReportedDims(taskVariable.XSize, taskVariable.YSize, taskVariable.ZSize) });
                     Raise(OnArrayCreated, new ArrayCreatedArgs { TaskUri = m_TaskUri, VariableProperties = array.Properties });
                     break;
                 case AMVariableType.Dataset:
@@ -751,6 +751,16 @@ namespace AutoMate.Interpreter.API
         {
             int value;
             return int.TryParse(text, out value) && value > 0 ? value : 0;
+        }
+
+        /// <summary>
+        /// The sizes of an array as the debugger reads them: the sizes in use in order (rows,
+        /// columns, depth), each unused one as a leading zero, since the debugger drops leading
+        /// zeros only and reads the first size left as the leftmost index (3 rows: 0,0,3).
+        /// </summary>
+        private static int[] ReportedDims(int rows, int columns, int depth)
+        {
+            return columns == 0 ? new[] { 0, 0, rows } : depth == 0 ? new[] { 0, rows, columns } : new[] { rows, columns, depth };
         }
 
         #endregion
