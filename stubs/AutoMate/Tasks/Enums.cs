@@ -18,11 +18,13 @@ namespace AutoMate.Tasks
     /// The kind of a task variable, function parameter, return value or watched runtime value.
     /// Several names are spellings that different parts of the program use for one kind: the
     /// last line gives each such spelling the value of the kind's other name (e.g. the step
-    /// panel sets VARIABLE where the variable view model reads Assigned).
+    /// panel sets VARIABLE where the variable view model reads Assigned). A plain variable is one
+    /// kind whether a step declares it (Assigned), the task holds it (Text) or the debugger looks
+    /// it up (Variant), so those share a value too (its name reads as Text).
     /// </summary>
     public enum AMVariableType
     {
-        NONE, None, Undefined, Unassigned, Assigned, Normal, Variant, Text, String, string_type, input,
+        NONE, None, Undefined, Unassigned, Assigned, Variant = Assigned, Text = Assigned, Normal, String, string_type, input,
         Number, Integer, Boolean, Date, DateTime, Error,
         Array, ArrayCell, ArrayStructure,
         Dataset, DatasetCell, DatasetColumn, DatasetRow, Datasource, Table, TableColumn, CsvFile, Delimited,
