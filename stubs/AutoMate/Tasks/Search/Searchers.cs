@@ -55,7 +55,15 @@ namespace AutoMate.Tasks.Search
     /// <summary>
     /// Searches the whole of a plain text (a step's description).
     /// </summary>
-    public class TextSearcher : ISearcher
+    public class TextSearcher : SearcherBase
+    {
+    }
+
+    /// <summary>
+    /// What both searchers share: the text, the current match and the direction. Every place of
+    /// the text is searched unless a searcher narrows it.
+    /// </summary>
+    public abstract class SearcherBase : ISearcher
     {
         #region Fields
 
@@ -238,17 +246,25 @@ namespace AutoMate.Tasks.Search
     /// <summary>
     /// Searches step markup: only attribute values, element text and comment text are searched,
     /// never element or attribute names, and a replacement is escaped for the place it goes, so
-    /// the markup stays well-formed. A text that is not markup is refused.
+    /// the markup stays well-formed. A text that is not markup is refused. A comment step, handed
+    /// over wrapped as one markup comment, is searched as its plain text: SearchText, LocationIndex
+    /// and replacements are those of the comment text itself.
     /// </summary>
-    public class XMLSearcher : TextSearcher
+    public class XMLSearcher : SearcherBase
     {
         private readonly List<KeyValuePair<int, int>> m_Ranges = new List<KeyValuePair<int, int>>();
         private readonly List<bool> m_RangeIsAttribute = new List<bool>();
         private int m_LastMatchRange = -1;
+        private bool m_IsComment;
 
         /// <inheritdoc/>
         public override bool SetSearchText(string text, bool isSearchUp)
         {
+            m_IsComment = text != null && text.Length >= 7 && text.StartsWith("<!--", StringComparison.Ordinal) && text.EndsWith("-->", StringComparison.Ordinal);
+            if (m_IsComment)
+            {
+                return base.SetSearchText(text.Substring(4, text.Length - 7), isSearchUp);
+            }
             if (!ComputeRanges(text ?? string.Empty))
             {
                 base.SetSearchText(string.Empty, isSearchUp);
@@ -260,6 +276,10 @@ namespace AutoMate.Tasks.Search
         /// <inheritdoc/>
         protected override bool IsSearchable(int index, int length)
         {
+            if (m_IsComment)
+            {
+                return true;
+            }
             for (int i = 0; i < m_Ranges.Count; i++)
             {
                 if (index >= m_Ranges[i].Key && index + length <= m_Ranges[i].Key + m_Ranges[i].Value)
@@ -275,19 +295,22 @@ namespace AutoMate.Tasks.Search
         protected override string ReplacementFor(string replaceText)
         {
             bool isAttribute = m_LastMatchRange >= 0 && m_LastMatchRange < m_RangeIsAttribute.Count && m_RangeIsAttribute[m_LastMatchRange];
-            return isAttribute ? System.Security.SecurityElement.Escape(replaceText) : replaceText.Replace("<", "&lt;").Replace("--", "&#45;&#45;");
+            return m_IsComment ? replaceText : isAttribute ? System.Security.SecurityElement.Escape(replaceText) : replaceText.Replace("<", "&lt;").Replace("--", "&#45;&#45;");
         }
 
         /// <inheritdoc/>
         protected override bool Accepts(string text)
         {
-            return ComputeRanges(text, false);
+            return m_IsComment || ComputeRanges(text, false);
         }
 
         /// <inheritdoc/>
         protected override void OnTextChanged()
         {
-            ComputeRanges(SearchText);
+            if (!m_IsComment)
+            {
+                ComputeRanges(SearchText);
+            }
         }
 
         /// <summary>
