@@ -20,7 +20,7 @@ namespace AutoMate.Utilities.v11
         /// </summary>
         /// <param name="context">The drawing context of the page.</param>
         /// <param name="bounds">The area of the header or footer.</param>
-        /// <param name="pageNumber">The number of the page (1 for the first).</param>
+        /// <param name="pageNumber">The zero-based number of the page (0 for the first).</param>
         /// <param name="pageTitle">The title of the document.</param>
         public delegate void DrawHeaderFooter(DrawingContext context, Rect bounds, int pageNumber, string pageTitle);
 
@@ -110,7 +110,7 @@ namespace AutoMate.Utilities.v11
         /// <param name="document">The document to paginate.</param>
         /// <param name="definition">The page layout.</param>
         /// <param name="pageOffset">The number of pages printed before this document; the first
-        /// page of this document gets number pageOffset + 1.</param>
+        /// page of this document gets the zero-based number pageOffset.</param>
         public PrintPaginator(FlowDocument document, Definition definition, int pageOffset)
         {
             if (document == null)
@@ -140,7 +140,7 @@ namespace AutoMate.Utilities.v11
         public override DocumentPage GetPage(int pageNumber)
         {
             DocumentPage page = m_Paginator.GetPage(pageNumber);
-            int printedNumber = m_PageOffset + pageNumber + 1;
+            int printedNumber = m_PageOffset + pageNumber;
 
             ContainerVisual pageVisual = new ContainerVisual();
 
