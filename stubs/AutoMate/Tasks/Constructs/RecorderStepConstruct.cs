@@ -19,7 +19,8 @@ namespace AutoMate.Tasks.Constructs
 
         /// <summary>
         /// Reads recorder data from the AM_RECORDERPROPERTIES text (comma-separated key=value
-        /// pairs; unknown keys are ignored).
+        /// pairs in the order ToString writes them; the label, last, keeps its commas; unknown
+        /// keys are ignored).
         /// </summary>
         public RecorderStepConstruct(string recorderProperties)
         {
@@ -27,7 +28,7 @@ namespace AutoMate.Tasks.Constructs
             {
                 return;
             }
-            foreach (string pair in recorderProperties.Split(','))
+            foreach (string pair in recorderProperties.Split(new[] { ',' }, 3))
             {
                 int equals = pair.IndexOf('=');
                 if (equals <= 0)
