@@ -102,14 +102,14 @@ namespace ActiproSoftware.Windows.DocumentManagement
         /// <summary>
         /// Writes the list as an XML document.
         /// </summary>
-        /// <returns>e.g. &lt;RecentDocuments&gt;&lt;Document Location="file:///c:/a.aml" LastOpened="..." IsPinned="false" .../&gt;&lt;/RecentDocuments&gt;</returns>
+        /// <returns>e.g. &lt;RecentDocuments&gt;&lt;Document Location="c:\a.aml" LastOpened="..." IsPinned="false" .../&gt;&lt;/RecentDocuments&gt;</returns>
         public string Serialize()
         {
             var root = new XElement(RootElementName);
             foreach (IDocumentReference document in m_Documents)
             {
                 var element = new XElement(DocumentElementName,
-                    new XAttribute("Location", document.Location.IsAbsoluteUri ? document.Location.AbsoluteUri : document.Location.OriginalString),
+                    new XAttribute("Location", document.Location.OriginalString),
                     new XAttribute("LastOpened", document.LastOpenedDateTime.ToString("o", CultureInfo.InvariantCulture)),
                     new XAttribute("IsPinned", document.IsPinnedRecentDocument));
                 if (document.Description != null)
