@@ -27,11 +27,11 @@ namespace AutoMate.ExpressionBuilder
         /// <param name="provider">The program opening the builder; it lists the expressions.</param>
         /// <param name="expression">The expression to edit. One pair of enclosing percent signs
         /// (%x+1%) is taken off; the caller puts them back.</param>
-        /// <param name="isTestMode">Whether the builder is opened for testing, not for editing.</param>
+        /// <param name="isTestMode">Whether the builder is opened for testing, not for editing;
+        /// this builder edits in both cases.</param>
         public ExpressionBuilderViewModel(IExpressionBuilderProvider provider, string expression, bool isTestMode)
         {
             m_Provider = provider;
-            IsTestMode = isTestMode;
             m_ExpressionText = StripPercentSigns(expression ?? string.Empty);
             LoadExpressions();
         }
@@ -64,11 +64,6 @@ namespace AutoMate.ExpressionBuilder
         {
             get { return m_Expressions; }
         }
-
-        /// <summary>
-        /// Gets a value indicating whether the builder was opened for testing.
-        /// </summary>
-        public bool IsTestMode { get; private set; }
         #endregion
 
         #region Methods

@@ -1,6 +1,6 @@
 // Stand-in for the extension object of the AutoMate.ExtendedFunctions library, which the script
 // editor is given so that scripts can reach the task runtime. No runtime is present while a script
-// is edited, so the object only carries what it was given.
+// is edited, so the object offers nothing.
 
 namespace AutoMate.ExtendedFunctions
 {
@@ -17,24 +17,6 @@ namespace AutoMate.ExtendedFunctions
         /// <param name="variables">The task's variables; null while editing.</param>
         public ExtendedFunctions(object runtime, object task, object variables)
         {
-            Runtime = runtime;
-            Task = task;
-            Variables = variables;
         }
-
-        /// <summary>
-        /// Gets the task runtime the functions work on.
-        /// </summary>
-        public object Runtime { get; private set; }
-
-        /// <summary>
-        /// Gets the running task.
-        /// </summary>
-        public object Task { get; private set; }
-
-        /// <summary>
-        /// Gets the task's variables.
-        /// </summary>
-        public object Variables { get; private set; }
     }
 }

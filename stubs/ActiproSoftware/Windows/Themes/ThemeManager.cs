@@ -2,7 +2,6 @@
 // (ActiproSoftware.Windows.Themes.ThemeManager): it records the theme the application chooses and
 // whether native (system) themes apply; the plain WPF controls of these stand-ins use the system
 // theme in any case.
-using System;
 
 namespace ActiproSoftware.Windows.Themes
 {
@@ -11,13 +10,6 @@ namespace ActiproSoftware.Windows.Themes
     /// </summary>
     public static class ThemeManager
     {
-        private static string s_CurrentTheme = ThemeName.Versioned.ToString();
-
-        /// <summary>
-        /// Raised when <see cref="CurrentTheme"/> changes.
-        /// </summary>
-        public static event EventHandler CurrentThemeChanged;
-
         /// <summary>
         /// Gets or sets whether controls follow the operating system's theme.
         /// </summary>
@@ -26,21 +18,6 @@ namespace ActiproSoftware.Windows.Themes
         /// <summary>
         /// Gets or sets the name of the current theme (a <see cref="ThemeName"/> value's name).
         /// </summary>
-        public static string CurrentTheme
-        {
-            get { return s_CurrentTheme; }
-            set
-            {
-                if (s_CurrentTheme != value)
-                {
-                    s_CurrentTheme = value;
-                    var handler = CurrentThemeChanged;
-                    if (handler != null)
-                    {
-                        handler(null, EventArgs.Empty);
-                    }
-                }
-            }
-        }
+        public static string CurrentTheme { get; set; } = ThemeName.Versioned.ToString();
     }
 }

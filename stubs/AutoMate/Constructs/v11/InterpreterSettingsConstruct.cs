@@ -75,11 +75,6 @@ namespace AutoMate.Constructs.v11
         public string Name { get; set; }
 
         /// <summary>
-        /// User account of the credential.
-        /// </summary>
-        public string UserName { get; set; }
-
-        /// <summary>
         /// Password of the credential's user account.
         /// </summary>
         public string Password { get; set; }

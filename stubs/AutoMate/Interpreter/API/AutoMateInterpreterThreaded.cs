@@ -35,7 +35,6 @@ namespace AutoMate.Interpreter.API
         private static readonly string[] ScopePrefixes = { "_Task.", "_Local." };
 
         private readonly object m_Lock = new object();
-        private readonly IDispatcher m_Dispatcher;
         /// <summary>
         /// One-based step numbers with a breakpoint, by function name.
         /// </summary>
@@ -58,12 +57,12 @@ namespace AutoMate.Interpreter.API
         #region Constructor
 
         /// <summary>
-        /// Creates a runtime. The dispatcher is the host's, kept for the run; the flags say whether
-        /// the run is debugged and whether it runs for the task service.
+        /// Creates a runtime. The dispatcher is the host's (unused: events are raised on the run's
+        /// thread); the flags say whether the run is debugged and whether it runs for the task
+        /// service.
         /// </summary>
         public AutoMateInterpreterThreaded(IDispatcher dispatcher, bool isDebugging, bool isServiceRun)
         {
-            m_Dispatcher = dispatcher;
             State = TaskInterpreterState.Initialized;
             Result = TaskResult.Unknown;
         }

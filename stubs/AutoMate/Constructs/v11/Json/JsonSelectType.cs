@@ -3,13 +3,10 @@
 namespace AutoMate.Constructs.v11.Json
 {
     /// <summary>
-    /// What the JSON picker lets the user select (and so what it hands back).
+    /// What the JSON picker lets the user select (and so what it hands back). The program only
+    /// passes a kind on, so none is named here.
     /// </summary>
     public enum JsonSelectType
     {
-        /// <summary>
-        /// Any token of the JSON object.
-        /// </summary>
-        Any = 0
     }
 }
