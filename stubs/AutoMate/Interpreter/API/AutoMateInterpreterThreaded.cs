@@ -35,7 +35,6 @@ namespace AutoMate.Interpreter.API
         private static readonly string[] ScopePrefixes = { "_Task.", "_Local." };
 
         private readonly object m_Lock = new object();
-        private readonly IDispatcher m_Dispatcher;
         /// <summary>
         /// One-based step numbers with a breakpoint, by function name.
         /// </summary>
@@ -58,12 +57,12 @@ namespace AutoMate.Interpreter.API
         #region Constructor
 
         /// <summary>
-        /// Creates a runtime. The dispatcher is the host's, kept for the run; the flags say whether
-        /// the run is debugged and whether it runs for the task service.
+        /// Creates a runtime. The dispatcher is the host's (unused: events are raised on the run's
+        /// thread); the flags say whether the run is debugged and whether it runs for the task
+        /// service.
         /// </summary>
         public AutoMateInterpreterThreaded(IDispatcher dispatcher, bool isDebugging, bool isServiceRun)
         {
-            m_Dispatcher = dispatcher;
             State = TaskInterpreterState.Initialized;
             Result = TaskResult.Unknown;
         }
@@ -590,7 +589,7 @@ namespace AutoMate.Interpreter.API
             }
             else if (isCreate && tag == "AMARRAY" && !string.IsNullOrEmpty(GetAttribute(markup, "NAME")))
             {
-                int[] dims = new[] { ParseInt(GetAttribute(markup, "ROWS")), ParseInt(GetAttribute(markup, "COLUMNS")), ParseInt(GetAttribute(markup, "DEPTH")) };
+                int[] dims = ReportedDims(ParseInt(GetAttribute(markup, "ROWS")), ParseInt(GetAttribute(markup, "COLUMNS")), ParseInt(GetAttribute(markup, "DEPTH")));
                 RuntimeVariable variable = Declare(new VariablePropertiesOfTypeArray { Name = GetAttribute(markup, "NAME"), Scope = AutoMateVariableScopeType.Local, VariableType = AutoMateVariableType.Text, Dims = dims });
                 Raise(OnArrayCreated, new ArrayCreatedArgs { TaskUri = m_TaskUri, VariableProperties = variable.Properties });
                 WriteOutput(functionName, stepIndex, string.Format("Array '{0}' created.", variable.Properties.Name));
@@ -623,7 +622,7 @@ namespace AutoMate.Interpreter.API
             switch (taskVariable.Type)
             {
                 case AMVariableType.Array:
-                    RuntimeVariable array = Declare(new VariablePropertiesOfTypeArray { Name = taskVariable.Name, Scope = AutoMateVariableScopeType.Global, VariableType = AutoMateVariableType.Text, Dims = new[] { taskVariable.XSize, taskVariable.YSize, taskVariable.ZSize } });
+                    RuntimeVariable array = Declare(new VariablePropertiesOfTypeArray { Name = taskVariable.Name, Scope = AutoMateVariableScopeType.Global, VariableType = AutoMateVariableType.Text, Dims = ReportedDims(taskVariable.XSize, taskVariable.YSize, taskVariable.ZSize) });
                     Raise(OnArrayCreated, new ArrayCreatedArgs { TaskUri = m_TaskUri, VariableProperties = array.Properties });
                     break;
                 case AMVariableType.Dataset:
@@ -751,6 +750,16 @@ namespace AutoMate.Interpreter.API
         {
             int value;
             return int.TryParse(text, out value) && value > 0 ? value : 0;
+        }
+
+        /// <summary>
+        /// The sizes of an array as the debugger reads them: the sizes in use in order (rows,
+        /// columns, depth), each unused one as a leading zero, since the debugger drops leading
+        /// zeros only and reads the first size left as the leftmost index (3 rows: 0,0,3).
+        /// </summary>
+        private static int[] ReportedDims(int rows, int columns, int depth)
+        {
+            return columns == 0 ? new[] { 0, 0, rows } : depth == 0 ? new[] { 0, rows, columns } : new[] { rows, columns, depth };
         }
 
         #endregion
