@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using AutoMate.TaskBuilder.HelpersUI;
+using AutoMate.TaskBuilder.Behaviors;
+using System.Windows.Interactivity;
 
 namespace AutoMate.TaskBuilder.Views
 {
@@ -37,6 +39,17 @@ namespace AutoMate.TaskBuilder.Views
                 var tree = sender as Controls.FadingTreeView;
                 tree.Focus();
             }
+        }
+
+        /// <summary>
+        /// FrameworkElementDropBehavior reads its element's DataContext once, when it attaches,
+        /// and a template element gets its entry only after it is built; so the behaviour is
+        /// attached to an entry's element when the entry arrives.
+        /// </summary>
+        private void Item_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue == null && e.NewValue is MyActionsItemViewModel)
+                Interaction.GetBehaviors((DependencyObject)sender).Add(new FrameworkElementDropBehavior());
         }
 
         void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)
