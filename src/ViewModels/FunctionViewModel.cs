@@ -36,6 +36,7 @@ namespace AutoMate.TaskBuilder.ViewModels
     private readonly FunctionCollectionViewModel m_SessionCollection = new FunctionCollectionViewModel();
     private readonly FunctionCollectionViewModel m_RegionCollection = new FunctionCollectionViewModel();
     private readonly BreakpointCollectionViewModel m_BreakpointCollection = new BreakpointCollectionViewModel();
+    private readonly FunctionCollectionViewModel m_StepErrorCollection = new FunctionCollectionViewModel();
 
     private readonly FunctionParameterCollectionViewModel m_Parameters = new FunctionParameterCollectionViewModel();
 
@@ -130,6 +131,8 @@ namespace AutoMate.TaskBuilder.ViewModels
       m_SessionCollection.JumpToItem += JumpToItem;
       m_SessionCollection.SetHelpTopic(HelpTopics.SessionsPanel);
 
+      m_StepErrorCollection.JumpToItem += JumpToItem;
+
       m_Parameters.FunctionParametersChanged += NotifyTaskForChanges;
     }
 
@@ -182,6 +185,18 @@ namespace AutoMate.TaskBuilder.ViewModels
       get
       {
         return m_BreakpointCollection;
+      }
+    }
+
+    /// <summary>
+    /// The step errors panel: one StepErrorViewModel per validation error of a step, rebuilt by
+    /// RefreshStepErrors.
+    /// </summary>
+    public FunctionCollectionViewModel StepErrorCollection
+    {
+      get
+      {
+        return m_StepErrorCollection;
       }
     }
 
@@ -2218,7 +2233,19 @@ namespace AutoMate.TaskBuilder.ViewModels
       Steps.All((step) => { step.SetNewParent(this); step.ValidationErrors.Clear(); return true; });
       SetBlockBoundaries(Steps.ToList());
       SetExtraEndTagErrors();
+      RefreshStepErrors();
       RefreshListLayout();
+    }
+
+    /// <summary>
+    /// Lists every validation error of every step, in step order, in the step errors panel.
+    /// </summary>
+    internal void RefreshStepErrors()
+    {
+      m_StepErrorCollection.Items.Clear();
+      foreach (var step in Steps)
+        foreach (var error in step.ValidationErrors)
+          m_StepErrorCollection.Items.Add(new StepErrorViewModel { Step = step, ValidationError = error });
     }
 
     /// <summary>

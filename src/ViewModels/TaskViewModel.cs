@@ -1555,6 +1555,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 				{
 					step.Model.ValidationErrors.Add(new ValidationErrorViewModel { Message = errorMessage });
 					step.Model.IsErroredStep = true;
+					GetFunction(functionName).RefreshStepErrors();
 				}
 			});
 
