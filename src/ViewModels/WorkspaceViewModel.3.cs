@@ -276,6 +276,11 @@ namespace AutoMate.TaskBuilder.ViewModels
 
         public ExecutionManagerStatus Status => App.Instance.ExecutionManager.Status;
 
+        /// <summary>
+        /// The execution status as the status bar shows it, e.g. "AT BREAKPOINT".
+        /// </summary>
+        public string StatusText => LocalizedEnumConverter.GetLocalizedFieldName(Status);
+
         private WindowState SavedWindowState { get; set; }
 
         private Process StepRecorderProcess { get; set; }
@@ -740,6 +745,7 @@ namespace AutoMate.TaskBuilder.ViewModels
             Invoke((() =>
             {
                 RaisePropertyChanged(nameof(Status));
+                RaisePropertyChanged(nameof(StatusText));
                 CommandManager.InvalidateRequerySuggested();
                 CallStack.Items.Clear();
                 CallStack.Items.AddRange(App.Instance.ExecutionManager.GetCurrentCallStack());
