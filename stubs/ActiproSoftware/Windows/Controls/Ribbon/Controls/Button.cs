@@ -2,11 +2,9 @@
 // (ActiproSoftware.Windows.Controls.Ribbon.Controls.Button), built on a plain WPF Button. Unless
 // its Content is set, it shows an image and a caption: its own Label and ImageSourceSmall /
 // ImageSourceLarge, or else those of its Command (a RibbonCommand, or a command registered with
-// RibbonCommandUIManager). The tooltip adds the command's first key gesture.
-using System.Linq;
+// RibbonCommandUIManager). Its tooltip is left to the application.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
 using ActiproSoftware.Windows.Controls.Ribbon.Input;
 
@@ -40,7 +38,6 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
         public static readonly DependencyProperty IsLargeProperty = DependencyProperty.Register("IsLarge", typeof(bool), typeof(Button), new FrameworkPropertyMetadata(false, OnAppearanceChanged));
 
         private object m_GeneratedContent;
-        private object m_GeneratedToolTip;
         private bool m_IsGenerating;
 
         #endregion
@@ -155,19 +152,6 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
             finally
             {
                 m_IsGenerating = false;
-            }
-
-            if (this.ReadLocalValue(ToolTipProperty) == DependencyProperty.UnsetValue || (m_GeneratedToolTip != null && Equals(this.ToolTip, m_GeneratedToolTip)))
-            {
-                var routed = this.Command as RoutedCommand;
-                KeyGesture gesture = routed != null ? routed.InputGestures.OfType<KeyGesture>().FirstOrDefault() : null;
-                string tip = label;
-                if (gesture != null)
-                {
-                    tip = string.Format("{0} ({1})", label, gesture.GetDisplayStringForCulture(System.Globalization.CultureInfo.CurrentUICulture));
-                }
-                m_GeneratedToolTip = string.IsNullOrEmpty(tip) ? null : tip;
-                this.ToolTip = m_GeneratedToolTip;
             }
         }
 

@@ -1,8 +1,10 @@
 // Stand-in for the ribbon command of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Input.RibbonCommand): a WPF RoutedUICommand that also
-// carries the caption, large and small images shown by ribbon controls, and a free Tag. Its
-// InputGestures raise the handlers of CommandBindings for it, as for any routed command.
+// carries the caption, large and small images shown by ribbon controls, and a Tag holding the
+// KeyBinding of its first key gesture. Its InputGestures raise the handlers of CommandBindings for
+// it, as for any routed command.
 using System;
+using System.Linq;
 using System.Windows.Input;
 
 namespace ActiproSoftware.Windows.Controls.Ribbon.Input
@@ -54,9 +56,12 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Input
         #region Properties
 
         /// <summary>
-        /// Gets or sets any object the application attaches to the command.
+        /// Gets the KeyBinding of the command's first key gesture, or null when it has none.
         /// </summary>
-        public object Tag { get; set; }
+        public object Tag
+        {
+            get { return this.InputGestures.OfType<KeyGesture>().Select(g => new KeyBinding(this, g)).FirstOrDefault(); }
+        }
 
         /// <summary>
         /// Gets the caption and images of the command.
