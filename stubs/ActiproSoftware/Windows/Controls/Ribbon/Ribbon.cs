@@ -1,6 +1,6 @@
 // Stand-in for the ribbon of the ribbon library
 // (ActiproSoftware.Windows.Controls.Ribbon.Ribbon), built on a plain WPF TabControl: each tab
-// (a TabItem) holds ribbon Groups of Buttons and SplitButtons. RibbonCommands name this type as
+// (a TabItem) holds ribbon Groups of Buttons. RibbonCommands name this type as
 // their owner.
 using System.Windows.Controls;
 

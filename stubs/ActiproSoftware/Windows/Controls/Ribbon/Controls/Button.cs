@@ -141,7 +141,6 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
                     VerticalAlignment = VerticalAlignment.Center
                 });
             }
-            this.AddExtraContent(panel);
 
             m_IsGenerating = true;
             try
@@ -153,13 +152,6 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
             {
                 m_IsGenerating = false;
             }
-        }
-
-        /// <summary>
-        /// Lets derived buttons add to the generated content (e.g. a drop-down arrow).
-        /// </summary>
-        protected virtual void AddExtraContent(Panel panel)
-        {
         }
 
         private static void OnAppearanceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
