@@ -637,8 +637,8 @@ namespace AutoMate.TaskBuilder.ViewModels
         #region IDropable Interface
 
         /// <summary>
-        /// This records which kind of data was accepted in m_DropDataType, and Drop depends on it.
-        /// So IsValidDropData must run on this node, with the same data, before Drop.
+        /// This records which kind of data was accepted in m_DropDataType, the format in which the
+        /// drop behaviour then takes the data for Drop.
         /// </summary>
         public bool IsValidDropData(IDataObject dataObject)
         {
@@ -694,7 +694,9 @@ namespace AutoMate.TaskBuilder.ViewModels
             MyActionItem newItem;
             bool setParent = false;
             bool nameWasChanged = false;
-            if (m_DropDataType == typeof(MyActionsItemViewModel))
+            // The dropped data tells its kind, so a direct call (Add to favorites, Create snippet)
+            // is not taken for the kind that an earlier drag recorded.
+            if (data is MyActionsItemViewModel)
             {
                 MyActionsItemViewModel _data = (MyActionsItemViewModel)data;
                 // The name is made unique among this node's children of the same kind.
@@ -815,7 +817,7 @@ namespace AutoMate.TaskBuilder.ViewModels
             // Edit mode opens when the name was made unique, or when a snippet was created from
             // dropped steps, so the user can name it. Otherwise command states are requeried,
             // since the tree changed.
-            if (nameWasChanged || (newModel.Item is MyActionFolder && !setParent) || newModel.Item is SnippetItem && m_DropDataType != typeof(MyActionsItemViewModel) )
+            if (nameWasChanged || (newModel.Item is MyActionFolder && !setParent) || newModel.Item is SnippetItem && !(data is MyActionsItemViewModel) )
             {
                 newModel.SetToEditMode();
             }

@@ -731,11 +731,9 @@ namespace AutoMate.TaskBuilder.ViewModels
                     {
                         if (m_SelectedTask.CurrentFunction.Steps[currentIndex].IsBookmarkSet)
                         {
-                            m_SelectedTask.CurrentFunction.Steps[currentIndex].IsSelected = true;
-                            // The bookmarked step is selected first, then every other step is
-                            // deselected, so SelectedStep then refers to it for scrolling.
-                            m_SelectedTask.CurrentFunction.DeselectSteps(m_SelectedTask.CurrentFunction.Steps[currentIndex]);
-                            m_SelectedTask.CurrentFunction.ScrollToStep(m_SelectedTask.CurrentFunction.SelectedStep, true);
+                            // JumpToStep selects the bookmarked step alone and expands its parents,
+                            // so a step in a collapsed region gets its row.
+                            m_SelectedTask.CurrentFunction.JumpToStep(m_SelectedTask.CurrentFunction.Steps[currentIndex]);
                             break;
                         }
 
@@ -790,9 +788,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                 {
                     if (m_SelectedTask.CurrentFunction.Steps[currentIndex].IsBookmarkSet)
                     {
-                        m_SelectedTask.CurrentFunction.Steps[currentIndex].IsSelected = true;
-                        m_SelectedTask.CurrentFunction.DeselectSteps(m_SelectedTask.CurrentFunction.Steps[currentIndex]);
-                        m_SelectedTask.CurrentFunction.ScrollToStep(m_SelectedTask.CurrentFunction.SelectedStep, true);
+                        m_SelectedTask.CurrentFunction.JumpToStep(m_SelectedTask.CurrentFunction.Steps[currentIndex]);
                         break;
                     }
 

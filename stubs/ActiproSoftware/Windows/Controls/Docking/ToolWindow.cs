@@ -19,7 +19,31 @@ namespace ActiproSoftware.Windows.Controls.Docking
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// A floating window's hidden tab is never selected: selecting it brings the floating
+        /// window forward instead.
+        /// </summary>
+        static ToolWindow()
+        {
+            IsSelectedProperty.OverrideMetadata(typeof(ToolWindow), new FrameworkPropertyMetadata(false, null, CoerceIsSelected));
+        }
+
+        #endregion
+
         #region Methods
+
+        private static object CoerceIsSelected(DependencyObject d, object value)
+        {
+            var window = (ToolWindow)d;
+            if ((bool)value && window.m_FloatWindow != null)
+            {
+                window.m_FloatWindow.Activate();
+                return false;
+            }
+            return value;
+        }
 
         /// <summary>
         /// Opens the window, if needed, floating at the given screen location and size. Closing
