@@ -673,7 +673,12 @@ namespace AutoMate.TaskBuilder
                 // Create action models from action info
                 ActionInfo actionInfo = data.Item1;
                 ActionPresentation actionPresentation = data.Item2;
-                // Throws when one ActionInfo is returned for two tags.
+                // An action type already loaded under another tag, as the same or another
+                // instance, is skipped.
+                if (ActionTypeMap.ContainsKey(actionInfo.GetType()))
+                {
+                    continue;
+                }
                 ActionPresentations.Add(actionInfo, actionPresentation);
                 AddTypeMap(actionInfo);
                 ActionMetadataAttribute metaDataAttribute = actionInfo.GetMetadata();
