@@ -111,6 +111,7 @@ namespace AutoMate.TaskBuilder.Behaviors
         private static void OnDockSiteWindowClosing(object sender, DockingWindowsEventArgs e)
         {
             WorkspaceViewModel ws = (sender as DockSite).DataContext as WorkspaceViewModel;
+            bool cancelAny = e.Cancel;
 
             foreach (DockingWindow w in e.Windows)
             {
@@ -187,8 +188,10 @@ namespace AutoMate.TaskBuilder.Behaviors
                     }
                     // Set for every task window, whether or not the close was cancelled.
                     e.Handled = true;
+                    cancelAny |= e.Cancel;
                 }
             }
+            e.Cancel = cancelAny;
         }
 
         /// <summary>
