@@ -54,7 +54,7 @@ namespace AutoMate.TaskBuilder.Behaviors
         {
             // Move is shown only when the model accepts the data; anything else shows no drop.
             e.Effects = DragDropEffects.None;
-            if (m_AssociatedObjectModel.IsValidDropData(e.Data))
+            if (m_AssociatedObjectModel != null && m_AssociatedObjectModel.IsValidDropData(e.Data))
                 e.Effects = DragDropEffects.Move;
         }
 
