@@ -15,10 +15,11 @@ namespace AutoMate.TaskBuilder.Behaviors
 
         /// <summary>
         /// Mirrors TreeView.SelectedItem, which is read-only and cannot be bound; it is registered
-        /// without a change callback, so OnSelectedItemChanged runs only if wired elsewhere.
+        /// with OnSelectedItemChanged as its change callback.
         /// </summary>
         public static readonly DependencyProperty SelectedItemProperty =
-            DependencyProperty.Register("SelectedItem", typeof(object), typeof(TreeViewBindableSelectedItemBehavior));
+            DependencyProperty.Register("SelectedItem", typeof(object), typeof(TreeViewBindableSelectedItemBehavior),
+                new PropertyMetadata(null, OnSelectedItemChanged));
 
         public object SelectedItem
         {
