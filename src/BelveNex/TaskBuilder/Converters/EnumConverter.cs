@@ -75,6 +75,8 @@ namespace BelveNex.TaskBuilder.Converters
         {
             // Keys are the boxed enum values. A value that is not in the map gives null, and a
             // null value throws.
+            if (mDisplayValues == null)
+                InitializeDisplayNames();
             return mDisplayValues[value];
         }
 
@@ -88,9 +90,9 @@ namespace BelveNex.TaskBuilder.Converters
         /// <returns></returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The key is the member name with its underscores, so "Run_Once" maps back but the
-            // display text "Run Once" gives null.
-            return mReverseValues[value];
+            // The key is the member name with its underscores, so spaces in the display text
+            // are turned back into underscores before the lookup.
+            return mReverseValues[value is string ? ((string)value).Replace(' ', '_') : value];
         }
 
         /// <summary>
