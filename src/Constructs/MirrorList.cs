@@ -324,7 +324,6 @@ namespace AutoMate.TaskBuilder.Constructs
                         isCollectionChange = false;
                         break;
                     case NotifyCollectionChangedAction.Replace:
-                        break;
                     case NotifyCollectionChangedAction.Reset:
                         // Lock order is the model SyncRoot, then the changes lock, as in the
                         // constructor. Queued changes are dropped because the rebuilt mirror
@@ -347,7 +346,7 @@ namespace AutoMate.TaskBuilder.Constructs
                                 Monitor.Exit(modelCollection.SyncRoot);
                         }
 
-                        changeNotification = new NotifyCollectionChangedEventArgs(info.Action);
+                        changeNotification = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
                         break;
                     default:
                         throw new ArgumentException("Unrecognized collection change operation.", nameof(info));
@@ -592,11 +591,11 @@ namespace AutoMate.TaskBuilder.Constructs
         }
 
         /// <summary>
-        /// True when an undo handler is set, which is the case where edits are accepted.
+        /// True when no undo handler is set, which is the case where edits are refused.
         /// </summary>
         bool ICollection<V>.IsReadOnly
         {
-            get { return m_SubmitUndoItemsCollectionChanged != null; }
+            get { return m_SubmitUndoItemsCollectionChanged == null; }
         }
 
         /// <summary>
