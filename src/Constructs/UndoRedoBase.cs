@@ -251,7 +251,7 @@ namespace AutoMate.TaskBuilder.Constructs
                             info.NewStartingIndex);
                     }
                 case NotifyCollectionChangedAction.Replace:
-                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, info.OldItems[0], info.OldStartingIndex);
+                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, info.OldItems, info.NewItems, info.OldStartingIndex);
                 case NotifyCollectionChangedAction.Reset:
                     return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
                 default:
