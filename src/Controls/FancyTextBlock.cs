@@ -333,7 +333,7 @@ namespace AutoMate.TaskBuilder.Controls
                         }
                         strlen += 1;
 
-                        string selected_text = intermediate.Substring(pre_selection_text.Length, remaining_len);
+                        string selected_text = intermediate.Substring(pre_selection_text.Length, Math.Min(remaining_len, intermediate.Length - pre_selection_text.Length));
 
                         current_inlines.Add(new Run(selected_text) { Background = App.Instance.Preferences.FindBackgroundBrush });
 
