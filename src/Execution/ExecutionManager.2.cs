@@ -804,7 +804,7 @@ namespace AutoMate.TaskBuilder.Execution
                     else if (childVarProps is AutoMateVariables.VariablePropertiesOfTypeStructure)
                     {
                         AutoMateVariables.VariablePropertiesOfTypeStructure vart2 = (AutoMateVariables.VariablePropertiesOfTypeStructure)childVarProps;
-                        var childfieldVariableViewModels = GetStructureFieldVariables((VariableViewModel)variable, vart2.FieldNames);
+                        var childfieldVariableViewModels = GetStructureFieldVariables((VariableViewModel)field, vart2.FieldNames);
                         CacheVariables.Add(field, childfieldVariableViewModels);
                     }
                 }
