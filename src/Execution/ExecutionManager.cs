@@ -81,9 +81,12 @@ namespace AutoMate.TaskBuilder.Execution
                 m_IsDebugging = value;
                 if (value == false)
                 {
-                    // Throws if no ExecutionPosition has been made yet, which only happens in
-                    // AttachSimulator.
-                    ExecutionPosition.Reset();
+                    // No ExecutionPosition exists until AttachSimulator makes one, so there is
+                    // nothing to reset before then.
+                    if (ExecutionPosition != null)
+                    {
+                        ExecutionPosition.Reset();
+                    }
                     DetachSimulator();
                 }
             }
@@ -120,7 +123,7 @@ namespace AutoMate.TaskBuilder.Execution
             {
                 IsDebugging = false;
                 m_App.ToggleBusyState(false);
-                MessageBoxHelper.ShowMessageBox(string.Format("Cannot debug '{0}', there are no activities", m_App.MainWorkSpace.CurrentTask.VMLabel), m_App.AppTitle, MessageBoxHelperButton.OK, MessageBoxHelperImage.Warning);
+                MessageBoxHelper.ShowMessageBox(string.Format("Cannot debug '{0}', there are no activities", m_App.MainWorkSpace.CurrentTask?.VMLabel), m_App.AppTitle, MessageBoxHelperButton.OK, MessageBoxHelperImage.Warning);
                 return;
             }
 
@@ -172,7 +175,7 @@ namespace AutoMate.TaskBuilder.Execution
             if (!m_App.MainWorkSpace.Tasks.Any())
             {
                 m_App.ToggleBusyState(false);
-                MessageBoxHelper.ShowMessageBox(string.Format("Cannot run '{0}', there are no activities", m_App.MainWorkSpace.CurrentTask.VMLabel), m_App.AppTitle, MessageBoxHelperButton.OK, MessageBoxHelperImage.Warning);
+                MessageBoxHelper.ShowMessageBox(string.Format("Cannot run '{0}', there are no activities", m_App.MainWorkSpace.CurrentTask?.VMLabel), m_App.AppTitle, MessageBoxHelperButton.OK, MessageBoxHelperImage.Warning);
                 return;
             }
 
@@ -268,10 +271,10 @@ namespace AutoMate.TaskBuilder.Execution
         //Attach simulator
         internal void AttachSimulator(IExecutionSimulator simulator, bool forDebugging)
         {
-            // Order matters: the simulator is set before IsDebugging, because setting it to false
-            // detaches and clears the simulator again.
-            Simulator = simulator;
+            // Order matters: IsDebugging is set before the simulator, because setting it to false
+            // detaches and clears the simulator.
             IsDebugging = forDebugging;
+            Simulator = simulator;
             // A new position is built from the workspace's current command line models on every
             // attach.
             ExecutionPosition = new ExecutionPosition(this, m_App.MainWorkSpace.PluginCommandLineModels);
@@ -338,8 +341,9 @@ namespace AutoMate.TaskBuilder.Execution
             // the timer.
             if (IsDebugging)
             {
-                // Adds the handler on each call, so entering the delay state more than once leaves
-                // several handlers attached.
+                // Removes the handler before adding it, so entering the delay state more than once
+                // leaves a single handler attached.
+                m_ExecutionDelayHelper.DelayEndedEvent -= m_ExecutionDelayHelper_DelayEndedEvent;
                 m_ExecutionDelayHelper.DelayEndedEvent += m_ExecutionDelayHelper_DelayEndedEvent;
                 m_ExecutionDelayHelper.SetDelay(m_ExecutionDelayInMilliseconds);
 
