@@ -192,7 +192,7 @@ namespace AutoMate.TaskBuilder.Helpers
                 // The clipboard text is already built from the steps before they are removed.
                 function.RemoveSteps(steps);
             }
-            catch { }
+            catch { m_CutCopyPasteObjectCache = null; }
         }
 
         public static bool CanPaste()
@@ -213,10 +213,10 @@ namespace AutoMate.TaskBuilder.Helpers
 
             List<StepModelBase> pastedSteps = null;
 
-            if (m_CutCopyPasteObjectCache != null)
+            if (m_CutCopyPasteObjectCache != null && text.Equals(m_CutCopyPasteObjectCache.ClipboardText))
             {
-                // A cut pastes the same models, keeping their version ids; only the removal below
-                // depends on the text matching.
+                // A cut pastes the same models, keeping their version ids, while the clipboard
+                // still holds its text.
                 pastedSteps = m_CutCopyPasteObjectCache.Steps.Select<StepViewModelBase, StepModelBase>(vm => vm.Model).ToList<StepModelBase>();
    
                 if (text.Equals(m_CutCopyPasteObjectCache.ClipboardText))
@@ -229,6 +229,7 @@ namespace AutoMate.TaskBuilder.Helpers
             }
             else
             {
+                m_CutCopyPasteObjectCache = null;
                 pastedSteps = GetStepsFromString(text);
 
                 if (reassignStepIDs)
