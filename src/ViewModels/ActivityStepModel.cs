@@ -246,7 +246,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                 // m_IsMessageBoxOpen blocks re-entry while a dialog is shown, because the bound
                 // editor can push the value again during the modal loop. An unchanged markup is
                 // ignored.
-                if (m_Aml.MarkupNoCDATA != value && !m_IsMessageBoxOpen)
+                if (m_Aml?.MarkupNoCDATA != value && !m_IsMessageBoxOpen)
                 {
                     try
                     {
@@ -361,7 +361,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                         R.InvalidStepIcon.Save(ImageStream);
                         ImageStream.Position = 0;
 
-                        var decoder = BitmapDecoder.Create(ImageStream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
+                        var decoder = BitmapDecoder.Create(ImageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                         return (IconBitmapDecoder)decoder;
                     };
                 }
@@ -728,7 +728,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                     {
 
                         FormattedDescription = description;
-                        Description = m_FormatStripper.Replace(description, "");
+                        description = m_FormatStripper.Replace(description, "");
                     }
                     else
                     {
@@ -790,6 +790,10 @@ namespace AutoMate.TaskBuilder.ViewModels
                                         if (indexList.Count > 0)
                                         {
                                             end = indexList.Min();
+                                            foundSearchedString = true;
+                                        }
+                                        else if ((end = unformattedDescription.IndexOf("\"", index)) >= 0)
+                                        {
                                             foundSearchedString = true;
                                         }
                                     }
