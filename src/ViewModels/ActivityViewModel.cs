@@ -92,12 +92,11 @@ namespace AutoMate.TaskBuilder.ViewModels
         }
 
         /// <summary>
-        /// Unlike IsActive, this reads PluginActivityModel without a null check, so it expects a
-        /// plugin activity to be attached.
+        /// Like IsActive, this is false when no plugin activity is attached.
         /// </summary>
         public bool HasCustomDescription
         {
-            get { return (this.ActivityStepModel.PluginActivityModel.IsActive && !string.IsNullOrEmpty(this.ActivityStepModel.CustomDescription)); }
+            get { return (this.IsActive && !string.IsNullOrEmpty(this.ActivityStepModel.CustomDescription)); }
         }
 
         /// <summary>
