@@ -93,12 +93,13 @@ namespace AutoMate.TaskBuilder.ViewModels
 				// A null value has no marker and goes to the else branch, which clears any
 				// recording info.
 				var matchIndex = value == null ? -1 : value.IndexOf( source );
+				var closeIndex = matchIndex < 0 ? -1 : value.IndexOf('"', matchIndex + source.Length);
 
-                if (matchIndex >= 0)
+                if (matchIndex >= 0 && closeIndex >= 0)
                 {
 					var betweenQuotes = value.Substring(matchIndex + source.Length);
-					// The id is the text up to the next quote after the marker; with no closing
-					// quote, IndexOf returns -1 and Substring throws.
+					// The id is the text up to the next quote after the marker; a marker with no
+					// closing quote is left in the text as is.
 					var recordingId = betweenQuotes.Substring(0, betweenQuotes.IndexOf('"'));
 
                     if (RecorderStepInfo == null)
@@ -111,7 +112,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                 }
                 else
                 {
-                    // Text without a marker drops any earlier recording info.
+                    // Text without a complete marker drops any earlier recording info.
                     RecorderStepInfo = null;
                     this.Comment = value;
                 }
