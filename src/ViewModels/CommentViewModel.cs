@@ -19,9 +19,9 @@ namespace AutoMate.TaskBuilder.ViewModels
             get { return this.CommentStepModel.Comment; }
             set
             {
-                // Equals is called on the current comment, so a null Comment on the model throws
-                // here. A null value only compares unequal.
-                if (!this.CommentStepModel.Comment.Equals(value))
+                // The static string.Equals accepts a null Comment on the model. A null value
+                // compares unequal to a non-null comment.
+                if (!string.Equals(this.CommentStepModel.Comment, value))
                 {
                     Model.SendPropertyEdited(Function, "Comment", value);
                 }
