@@ -384,6 +384,11 @@ namespace AutoMate.TaskBuilder.ViewModels
         private void ResetFunctionIndexForTaskChange()
         {
             m_StartFunctionIndex = 0;
+            TaskViewModel task = m_WorkspaceModel.Tasks[m_CurrentTaskIndex];
+            if (m_CurrentTaskIndex == m_StartTaskIndex && task.CurrentFunction != null)
+            {
+                m_StartFunctionIndex = Math.Max(0, task.Functions.IndexOf(task.CurrentFunction));
+            }
             m_CurrentFunctionIndex = m_StartFunctionIndex;
             ResetStepIndexForFunctionChange(m_IsCurrentSearchUp);
         }
