@@ -86,12 +86,10 @@ namespace AutoMate.TaskBuilder.ViewModels
         }
         protected override void RemoveAllCommandExecuted(object parameter)
         {
-            // SelectedItems is read again after the removal, so the changed event fires only if
-            // exactly one item is still selected and has a name.
-            Extensions.RemoveRange<CollectionItemViewModelBase>(Items, SelectedItems);
+            // Every parameter is removed and listeners are told the list changed.
+            Items.Clear();
 
-            if (SelectedItems.Count == 1 && !string.IsNullOrEmpty(((FunctionParameterViewModel)SelectedItem).Name))
-                RaiseFunctionParametersChanged();
+            RaiseFunctionParametersChanged();
 
             this.SelectedItem = null;
         }
@@ -186,13 +184,13 @@ namespace AutoMate.TaskBuilder.ViewModels
             }
             else
             {
-                // An edited clone carries IsEditing and is not checked against the list, which
-                // still holds its own original; only new parameters are compared, ignoring case.
-                if (!param.IsEditing)//don't check itself
+                // The list still holds the original of an edited parameter, flagged as editing;
+                // it is skipped, and every other name is compared, ignoring case.
                 {
                     foreach (FunctionParameterViewModel item in Items)
                     {
-                        if (param.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))
+                        if (!item.IsEditing &&//don't check itself
+                            param.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))
                         {
                             param.IsNameInvalid = true;
                             param.ValidationErrorMessage = R.ValidationExistingName;
