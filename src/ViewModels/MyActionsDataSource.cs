@@ -228,8 +228,10 @@ namespace AutoMate.TaskBuilder.ViewModels
                         Workspace.Preferences.MyActionItems[myAction.MyActionType].Add(fItem);
                         // The new item is stored in the preferences and shown in the panel.
                         // GetMyActionItem can return null when the activity isn't available, and
-                        // that null is still added to Children.
-                        myAction.Children.Add(newMyAction);
+                        // such an item is left out of Children.
+                        if (newMyAction != null) {
+                            myAction.Children.Add(newMyAction);
+                        }
 
                         // The list is expanded automatically only when it has just received its
                         // first child.

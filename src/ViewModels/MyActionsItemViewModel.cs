@@ -801,6 +801,11 @@ namespace AutoMate.TaskBuilder.ViewModels
                 }
                 var item = new FavoriteItem() { Name = name, AmlTagname = step.Aml.ActionTag, AmlActivity = step.Aml.ActivityId };
                 newModel = Workspace.MyActions.GetMyActionItem(this, item);
+                // A step whose activity isn't available gives no item, and nothing is added.
+                if (newModel == null)
+                {
+                    return;
+                }
                 newItem = item;
             }
             if (Item is MyActionFolder)
