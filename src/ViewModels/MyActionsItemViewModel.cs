@@ -775,7 +775,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                     if (data is CommentViewModel)
                     {
                         XmlDocument doc = new XmlDocument();
-                        var txtElement = doc.CreateComment(stepViewModel.AmlMarkup);
+                        var txtElement = doc.CreateComment(stepViewModel.AmlMarkup.Replace("-","&#45;"));
                         sb.AppendLine(txtElement.OuterXml);
                     }
                     else
