@@ -1461,6 +1461,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                 currentColorScheme.StepRunningForegroundColor = StepRunningForegroundColor;
                 currentColorScheme.StepErrorForegroundColor = StepErrorForegroundColor;
                 currentColorScheme.CommentForegroundColor = CommentForegroundColor;
+                currentColorScheme.LabelForegroundColor = LabelForegroundColor;
                 currentColorScheme.RegionForegroundColor = RegionForegroundColor;
                 currentColorScheme.BreakpointForegroundColor = BreakpointForegroundColor;
                 currentColorScheme.FindForegroundColor = FindForegroundColor;
