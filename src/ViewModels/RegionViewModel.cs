@@ -55,8 +55,8 @@ namespace AutoMate.TaskBuilder.ViewModels
             get { return this.RegionStepModel.RegionName; }
             set
             {
-                // A null RegionName on the model throws here, as Equals is called on it.
-                if (!this.RegionStepModel.RegionName.Equals(value))
+                // A null RegionName on the model is handled by the static string comparison.
+                if (!string.Equals(this.RegionStepModel.RegionName, value))
                 {
                     Model.SendPropertyEdited(Function, "RegionName", value);
                 }
