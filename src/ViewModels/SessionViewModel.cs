@@ -49,7 +49,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                     this.m_Name = value;
                     
                     ((ActivityStepModel)this.Step)
-                        .ModifyAML(CreateVariableParameter.NAME.ToString(), value);
+                        .ModifyAML(SessionCollectionAmlAttributes.SESSION.ToString(), value);
                     this.RaisePropertyChanged("Name");
                 }
                 
