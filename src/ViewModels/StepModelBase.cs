@@ -597,7 +597,7 @@ namespace AutoMate.TaskBuilder.ViewModels
                 {
                     // The recording ID is appended to the comment text in the form
                     // RECORDINGID="id".
-                    string newComment = string.Format(comment.Comment + " RECORDINGID=\"" + recordingID + "\"");
+                    string newComment = comment.Comment + " RECORDINGID=\"" + recordingID + "\"";
                     // With a parent function the change goes through undo/redo; without one it is
                     // written straight to the model.
                     if (ParentStep != null && ParentStep.Function != null)
