@@ -253,12 +253,13 @@ namespace AutoMate.TaskBuilder.ViewModels
                 return false;
             }
             
-            // The duplicate check is skipped while editing an existing item, so renaming a
-            // variable to its own name is not rejected.
-            if (!taskVariable.IsEditing)
+            // The item being edited is left out of the duplicate check, so keeping a
+            // variable's own name is not rejected.
             {
                 foreach (TaskVariableViewModel tvVM in Items)
                 {
+                    if (tvVM.IsEditing == true)
+                        continue;
                     // Names are compared case-insensitively, so Var1 and VAR1 clash.
                     if (taskVariable.Name.Equals(tvVM.Name, StringComparison.InvariantCultureIgnoreCase))
                     {
