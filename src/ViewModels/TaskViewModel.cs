@@ -708,7 +708,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 		{
 			TaskViewModel v = new TaskViewModel{ TaskUri = task.Uri };
             // A task loaded with any functions starts out built. Only an empty one stays unbuilt.
-            v.IsUnbuilt = task.Functions.Count > 0;
+            v.IsUnbuilt = task.Functions.Count == 0;
             v.MetaGuid = task.MetaGuid;
 			foreach (var watch in userTaskPreferences.Watches)
 			{
@@ -856,6 +856,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 				// attempt.
 				bool currentTaskHasUnsavedChanges = HasUnsavedChanges;
 				int totalReplacementCount = credentialReplacements.Count;
+				var allCredentialReplacements = new List<CredentialReplacement>(credentialReplacements);
 				StringBuilder dialogMessage = new StringBuilder();
 				dialogMessage.AppendLine(R.CredentialsRemovedFromSave);
 				dialogMessage.AppendLine();
@@ -894,7 +895,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 						credentialReplacements = credentialReplacements.Where(x => x.StepIndex <= 10).Select(x => x).ToList();
 					}
 
-					ReplaceInappropriateCredentials(credentialReplacements);
+					ReplaceInappropriateCredentials(allCredentialReplacements);
 					hasInappropriateCredentials = false;
 				}
 			}
@@ -1426,9 +1427,10 @@ namespace AutoMate.TaskBuilder.ViewModels
 				// save task if necessary
 				if (HasUnsavedChanges && Preferences.SaveTaskOnRun)
 				{
-					// A declined save aborts the run. In that path IsExecuting stays set.
+					// A declined save aborts the run and releases the executing flag.
 					if (!Save())
 					{
+						SetTaskExecution(false);
 						return false;
 					}
 				}
@@ -1453,7 +1455,10 @@ namespace AutoMate.TaskBuilder.ViewModels
 					return true;
 				}
 				else
+				{
+					SetTaskExecution(false);
 					return false;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -2082,7 +2087,8 @@ namespace AutoMate.TaskBuilder.ViewModels
 
 			if (!SkipRecentDocumentsUpdate)
 			{
-				HasUnsavedChanges = false;
+				if (!hasInappropriateCredentials)
+					HasUnsavedChanges = false;
 				TaskUri = uri;
 				IsNew = false;
 				IsConverted = false;
@@ -2133,6 +2139,11 @@ namespace AutoMate.TaskBuilder.ViewModels
 				{
 					// Passes true, so Save As always gives a managed task a new ID.
 					SaveAs(selectedFile, true);
+					if (hasInappropriateCredentials)
+					{
+						hasInappropriateCredentials = false;
+						return false;
+					}
 					return true;
 				}
 				catch
