@@ -262,7 +262,7 @@ namespace AutoMate.TaskBuilder.ViewModels
             {
                 if (m_CopyNameCommand == null)
                 {
-                    m_CopyNameCommand = new RelayCommand(param => this.CopyNameCommandExecuted(param));
+                    m_CopyNameCommand = new RelayCommand(param => this.CopyNameCommandExecuted(param), param => this.SelectedItem is IVariableModel);
                 }
 
                 return m_CopyNameCommand;
@@ -275,7 +275,7 @@ namespace AutoMate.TaskBuilder.ViewModels
         /// <param name="parameter">object param passed to the Execute method</param>
         protected void CopyNameCommandExecuted(object parameter)
         {
-            // Assumes SelectedItem is set; no can-execute guard is attached to this command.
+            // Assumes SelectedItem is set; the can-execute guard disables this command otherwise.
             Clipboard.SetText(((IVariableModel)SelectedItem).Name);
         }
 
