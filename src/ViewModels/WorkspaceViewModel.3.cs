@@ -343,11 +343,12 @@ namespace AutoMate.TaskBuilder.ViewModels
                 if (removedTask == SelectedTask)
                 {
                     // Focus moves to the tab before the closed one, or to the next one when the
-                    // first tab is closed (index 0 stays 0). When this is the last remaining task,
+                    // first tab is closed (index 1). When this is the last remaining task,
                     // nothing is selected. This must run while removedTask is still in m_Tasks,
                     // because IndexOf depends on it.
+                    var removedIndex = m_Tasks.IndexOf(removedTask);
                     SelectedTask = m_Tasks.Count <= 1 ?
-                        null : m_Tasks[Math.Max(0, m_Tasks.IndexOf(removedTask) - 1)];
+                        null : m_Tasks[removedIndex == 0 ? 1 : removedIndex - 1];
                 }
                 removedTask.CommandBindings.Clear();
                 removedTask.AddToRecentDocuments -= NewTask_AddToRecentDocuments;
