@@ -1011,12 +1011,12 @@ namespace AutoMate.TaskBuilder.ViewModels
                     // Hyphens are escaped because XML comment text cannot contain "--" or end with
                     // "-".
                     var xmlComment = doc.CreateComment(comment.Body.Replace("-", "&#45;"));
-                    // Text up to and including an existing AM_VERSIONID= marker is dropped before
+                    // Text from an existing AM_VERSIONID= marker onward is dropped before
                     // a new marker is appended, so the comment carries a single marker.
                     if (xmlComment.InnerText.Contains("AM_VERSIONID") == true)
                     {
                         var commentArray = xmlComment.InnerText.Split(new[] { "AM_VERSIONID=" }, StringSplitOptions.None);
-                        xmlComment.InnerText = commentArray[1];
+                        xmlComment.InnerText = commentArray[0];
                     }
 
                     xmlComment.InnerText += string.Format("{0}={1}", "AM_VERSIONID", ((BaseStep)comment).VersionId);
@@ -1055,8 +1055,8 @@ namespace AutoMate.TaskBuilder.ViewModels
                     XmlDocument doc = new XmlDocument();
                     doc.PreserveWhitespace = true;
 
-                    //load from original AML
-                    doc.LoadXml(stepModel.AmlMarkup);
+                    //load from current AML
+                    doc.LoadXml(amlRetuned);
 
                     XmlElement element = doc.DocumentElement;
                     XmlAttribute attribute = null;
