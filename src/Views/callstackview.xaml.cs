@@ -11,6 +11,11 @@ namespace AutoMate.TaskBuilder.Views
     /// </summary>
     public abstract class CollectionViewBase : UserControl
     {
+        protected CollectionViewBase()
+        {
+            PreviewKeyDown += CollectionViewBase_PreviewKeyDown;
+        }
+
         private void CollectionViewBase_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.F1)
