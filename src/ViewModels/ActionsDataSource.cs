@@ -198,13 +198,13 @@ namespace AutoMate.TaskBuilder.ViewModels
                     // Relevance points: whole action name 40, each space-separated word of it 30.
                     // These are mixed into every activity's keywords so an activity can be found
                     // by its action's name.
-                    addtlNKeywords.Add(new ToolboxKeyword(actionViewModel.Name, 40));
-                    addtlNKeywords.AddRange(actionViewModel.Name.Split(' ').Select(keyword => new ToolboxKeyword(keyword, 30)));
+                    addtlNKeywords.Add(new ToolboxKeyword(actionViewModel.Name, ToolboxKeyword.HighRelevance));
+                    addtlNKeywords.AddRange(actionViewModel.Name.Split(' ').Select(keyword => new ToolboxKeyword(keyword, ToolboxKeyword.NormalRelevance)));
                     foreach (ToolboxActivityViewModel activityViewModel in actionViewModel.Activities) {
                         // relevance => activity info keywords = 20, activity name = 50, activity name in pieces = 40, action name in pieces = 30
-                        List<ToolboxKeyword> activityKeywords = activityViewModel.Activity.Info.GetKeywords().Select(keyword => new ToolboxKeyword(keyword, 20)).ToList();
-                        activityKeywords.Add(new ToolboxKeyword(activityViewModel.Name, 50));
-                        activityKeywords.AddRange(activityViewModel.Name.Split(' ').Select(keyword => new ToolboxKeyword(keyword, 40)));
+                        List<ToolboxKeyword> activityKeywords = activityViewModel.Activity.Info.GetKeywords().Select(keyword => new ToolboxKeyword(keyword, ToolboxKeyword.LowRelevance)).ToList();
+                        activityKeywords.Add(new ToolboxKeyword(activityViewModel.Name, ToolboxKeyword.VeryHighRelevance));
+                        activityKeywords.AddRange(activityViewModel.Name.Split(' ').Select(keyword => new ToolboxKeyword(keyword, ToolboxKeyword.HighRelevance)));
                         // Only the activity's own keywords are collected here, before the
                         // action-level ones are appended, so the action's list below gets each
                         // action keyword once rather than once per activity.

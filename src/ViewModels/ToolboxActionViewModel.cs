@@ -34,7 +34,7 @@ namespace AutoMate.TaskBuilder.ViewModels
         {
             // 30 is the neutral relevance that MatchesKeyword and ResetSearch also use for an
             // empty filter, so an unsearched action sorts like a cleared one.
-            SearchRelevance = 30;
+            SearchRelevance = ToolboxKeyword.NormalRelevance;
             Keywords = new List<ToolboxKeyword>();
 
 			// The filter and sort are set on the shared default view of Activities, so every
@@ -193,7 +193,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 			// An empty or whitespace term scores the neutral 30 rather than 0, so nothing is
 			// hidden when there is no search.
 			if (string.IsNullOrWhiteSpace(partialKeyword))
-				return 30;
+				return ToolboxKeyword.NormalRelevance;
 
 			// The first keyword with a nonzero score wins, not the highest, so the order of
 			// Keywords decides the result when several keywords match.
@@ -281,7 +281,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 		{
 			// Restores the neutral score and shows the whole name with no highlighted part, for
 			// this action and each of its activities.
-			SearchRelevance = 30;
+			SearchRelevance = ToolboxKeyword.NormalRelevance;
 
 			PreMatch = this.Name;
 			Match = null;

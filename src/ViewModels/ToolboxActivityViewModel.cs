@@ -26,7 +26,7 @@ namespace AutoMate.TaskBuilder.ViewModels
         public ToolboxActivityViewModel()
         {
             Keywords = new List<ToolboxKeyword>();
-            _SearchRelevance = 30;
+            _SearchRelevance = ToolboxKeyword.NormalRelevance;
         }
 
 		/// <summary>
@@ -153,7 +153,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 			// An empty term scores the neutral 30; otherwise the first keyword with a nonzero
 			// score is returned, so keyword order matters.
 			if (string.IsNullOrWhiteSpace(partialKeyword))
-				return 30;
+				return ToolboxKeyword.NormalRelevance;
 
 			foreach(var keyword in this.Keywords)
 			{
@@ -168,7 +168,7 @@ namespace AutoMate.TaskBuilder.ViewModels
 		/// </summary>
 		public void ResetSearch()
 		{
-			SearchRelevance = 30;
+			SearchRelevance = ToolboxKeyword.NormalRelevance;
 
 			PreMatch = this.Name;
 			Match = null;
