@@ -4,7 +4,7 @@ using Xunit;
 namespace AutoMate.TaskBuilder.Tests
 {
     /// <summary>
-    /// Actions toolbox search (job 12): each action and activity is found by the keywords it
+    /// Actions toolbox search: each action and activity is found by the keywords it
     /// carries, scored by ToolboxKeyword against the lower-cased search text.
     /// </summary>
     public class ActionsToolboxTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace AutoMate.TaskBuilder.Tests
 {
     /// <summary>
-    /// Task files (job 2): the bookmarks, breakpoints and watches that Save writes beside a task
+    /// Task files: the bookmarks, breakpoints and watches that Save writes beside a task
     /// and Open reads back before TaskViewModel.FromTask applies them.
     /// </summary>
     public class TaskFileTests : IDisposable
