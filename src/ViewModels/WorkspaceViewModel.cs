@@ -19,8 +19,7 @@ namespace AutoMate.TaskBuilder.ViewModels
         AutoMate.ExpressionBuilder.IExpressionBuilderProvider
     {
         /// <summary>
-        /// Delay in milliseconds, 200 here, used for the output panel; the shown code gives no
-        /// place where it is applied.
+        /// Interval in milliseconds of the output panel's scroll timer.
         /// </summary>
         private const int OUTPUT_PANEL_DELAY = 200;
 
