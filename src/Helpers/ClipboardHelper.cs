@@ -219,10 +219,7 @@ namespace AutoMate.TaskBuilder.Helpers
                 // still holds its text.
                 pastedSteps = m_CutCopyPasteObjectCache.Steps.Select<StepViewModelBase, StepModelBase>(vm => vm.Model).ToList<StepModelBase>();
    
-                if (text.Equals(m_CutCopyPasteObjectCache.ClipboardText))
-                {
-                    m_CutCopyPasteObjectCache.Function.RemoveSteps(pastedSteps);
-                }
+                m_CutCopyPasteObjectCache.Function.RemoveSteps(pastedSteps);
 
                 // The cache is used only once, so a second paste parses the clipboard text.
                 m_CutCopyPasteObjectCache = null;

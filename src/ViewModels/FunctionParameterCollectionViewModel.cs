@@ -186,16 +186,14 @@ namespace AutoMate.TaskBuilder.ViewModels
             {
                 // The list still holds the original of an edited parameter, flagged as editing;
                 // it is skipped, and every other name is compared, ignoring case.
+                foreach (FunctionParameterViewModel item in Items)
                 {
-                    foreach (FunctionParameterViewModel item in Items)
+                    if (!item.IsEditing &&//don't check itself
+                        param.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        if (!item.IsEditing &&//don't check itself
-                            param.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            param.IsNameInvalid = true;
-                            param.ValidationErrorMessage = R.ValidationExistingName;
-                            return false;
-                        }
+                        param.IsNameInvalid = true;
+                        param.ValidationErrorMessage = R.ValidationExistingName;
+                        return false;
                     }
                 }
             }

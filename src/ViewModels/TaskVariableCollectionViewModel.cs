@@ -255,18 +255,16 @@ namespace AutoMate.TaskBuilder.ViewModels
             
             // The item being edited is left out of the duplicate check, so keeping a
             // variable's own name is not rejected.
+            foreach (TaskVariableViewModel tvVM in Items)
             {
-                foreach (TaskVariableViewModel tvVM in Items)
+                if (tvVM.IsEditing == true)
+                    continue;
+                // Names are compared case-insensitively, so Var1 and VAR1 clash.
+                if (taskVariable.Name.Equals(tvVM.Name, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    if (tvVM.IsEditing == true)
-                        continue;
-                    // Names are compared case-insensitively, so Var1 and VAR1 clash.
-                    if (taskVariable.Name.Equals(tvVM.Name, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        taskVariable.IsNameInvalid = true;
-                        taskVariable.ValidationErrorMessage = AutoMate.Resources.TaskBuilder.R.ValidationExistingName;
-                        return false;
-                    }
+                    taskVariable.IsNameInvalid = true;
+                    taskVariable.ValidationErrorMessage = AutoMate.Resources.TaskBuilder.R.ValidationExistingName;
+                    return false;
                 }
             }
 
