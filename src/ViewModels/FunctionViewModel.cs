@@ -917,11 +917,11 @@ namespace AutoMate.TaskBuilder.ViewModels
     /// </summary>
     public void ScrollToStep(StepViewModelBase step, bool needsFocus = true)
     {
-      // Loop through all parent steps until expanded step is found while expanding collapsed steps along the way
+      // Loop through all parent steps up to the function while expanding collapsed steps along the way
       IStepBlockModel currentParentStep = step.Model.ParentStep;
-      if (!currentParentStep.IsExpanded)
+      if (step.IsAnyAncestorCollapsed)
       {
-        while (currentParentStep != this && !currentParentStep.IsExpanded)
+        while (currentParentStep != this)
         {
           if (currentParentStep is ActivityBlockModel)
           {
@@ -1697,7 +1697,6 @@ namespace AutoMate.TaskBuilder.ViewModels
     {
       if (steps.Count > 0)
       {
-        List<RangedListTransactionItem> entry = new List<RangedListTransactionItem>();
         foreach (StepModelBase step in steps)
         {
           if (!VerifyRecordedStepsIntegtrity(step, steps))
@@ -1705,7 +1704,11 @@ namespace AutoMate.TaskBuilder.ViewModels
             MessageBoxHelper.ShowMessageBox(R.RecorderRegionIntegrityDeleteViolation, R.RecorderRegionIntegrityCaption, MessageBoxHelperButton.OK, MessageBoxHelperImage.Exclamation);
             return;
           }
+        }
 
+        List<RangedListTransactionItem> entry = new List<RangedListTransactionItem>();
+        foreach (StepModelBase step in steps)
+        {
           // Remove deleted custom types
           if (step.StepType == StepType.CreateType)
           {
